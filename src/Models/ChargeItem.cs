@@ -1,0 +1,20 @@
+using System;
+using Microsoft.Maui.Graphics;
+
+namespace SOLDETRO.Models
+{
+    public class ChargeItem
+    {
+        public string Blok_id { get; set; }
+        public string Matiere_id { get; set; }
+        public string Matiere { get; set; }
+        public string Semestre { get; set; }
+        public string Classe { get; set; }
+        public string Type { get; set; }
+        public string h_Grp { get; set; }
+        public string N_Grp { get; set; }
+        public string Charge { get; set; }
+        public string Remarque { get; set; }
+        public Color Clr { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * Menu item kinds Browse and About.
+ */
+namespace SOLDETRO.Models;
+public enum MenuItemType
+{
+    Browse,
+    About
+}

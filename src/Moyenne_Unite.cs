@@ -1,0 +1,12 @@
+/*
+ * A unit's principal and Controle averages and credits, all stored as strings.
+ */
+namespace SOLDETRO;
+public struct Moyenne_Unite
+{
+   public string Unite_id;
+   public string Moyenne_principale;
+   public string Moyenne_Controle;
+   public string Credits_principale;
+   public string Credits_Controle; 
+}

@@ -1,0 +1,6 @@
+namespace SOLDETRO.Platforms.Android
+{
+    class ServiceDialogBuilder
+    {
+    }
+}

@@ -1,0 +1,310 @@
+using SOLDETRO;
+using SOLDETRO.Classes;
+using SOLDETRO.Models;
+using Microsoft.Maui.Layouts;
+using System.Net.Http;
+
+namespace SOLDETRO.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class PageAbsEns : ContentPage
+{
+    private Button Tab1Button;
+    private Button Tab2Button;
+    private Button Tab3Button;
+    private Grid Tab1Content;
+    private Label LabelAbsences;
+    private StackLayout GAbsences;
+    private Grid GEns;
+    private ListView ListAbsEns;
+    private Grid Tab2Content;
+    private Label LabelSurv;
+    private StackLayout GSurvs;
+    private ListView ListAbsSurv;
+    private Grid Tab3Content;
+    private Label LabelConges;
+    private StackLayout GConges;
+    private ListView ListConges;
+    private ActivityIndicator activity;
+
+    public PageAbsEns()
+    {
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        SetBinding(TitleProperty, new Binding("Title"));
+        BackgroundImageSource = ImageSource.FromFile("bg.webp");
+
+        var root = new AbsoluteLayout
+        {
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            VerticalOptions = LayoutOptions.FillAndExpand
+        };
+
+        var mainGrid = new Grid
+        {
+            Padding = new Thickness(0, 0, 0, 0),
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            ColumnDefinitions = new ColumnDefinitionCollection
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Star)
+            },
+            RowDefinitions = new RowDefinitionCollection
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Star)
+            }
+        };
+        AbsoluteLayout.SetLayoutBounds(mainGrid, new Rect(0, 0, 1, 1));
+        AbsoluteLayout.SetLayoutFlags(mainGrid, AbsoluteLayoutFlags.All);
+
+        Tab1Button = new Button
+        {
+            BackgroundColor = Color.FromArgb("#2196F3"),
+            Text = "Enseignement",
+            TextColor = Colors.White
+        };
+        Tab1Button.Clicked += Tab1Button_Clicked;
+        mainGrid.Add(Tab1Button, 0, 0);
+
+        Tab2Button = new Button
+        {
+            BackgroundColor = Color.FromArgb("#E0E0E0"),
+            Text = "Surveillance",
+            TextColor = Colors.Black
+        };
+        Tab2Button.Clicked += Tab2Button_Clicked;
+        mainGrid.Add(Tab2Button, 1, 0);
+
+        Tab3Button = new Button
+        {
+            BackgroundColor = Color.FromArgb("#E0E0E0"),
+            Text = "Congés",
+            TextColor = Colors.White
+        };
+        Tab3Button.Clicked += Tab3Button_Clicked;
+        mainGrid.Add(Tab3Button, 2, 0);
+
+        var scroll = new ScrollView
+        {
+            BackgroundColor = Colors.Transparent,
+            Orientation = ScrollOrientation.Vertical,
+            VerticalOptions = LayoutOptions.FillAndExpand,
+            VerticalScrollBarVisibility = ScrollBarVisibility.Default
+        };
+
+        var tabsGrid = new Grid();
+
+        // Teaching absences
+        Tab1Content = CreateTabContent(true);
+
+        LabelAbsences = new Label
+        {
+            Padding = new Thickness(25),
+            FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+            HorizontalOptions = LayoutOptions.Center,
+            IsVisible = false,
+            Text = "Aucune Absence.",
+            TextColor = Colors.Black,
+            VerticalOptions = LayoutOptions.Start
+        };
+        Tab1Content.Add(LabelAbsences);
+
+        GAbsences = new StackLayout { IsVisible = false };
+
+        GEns = new Grid
+        {
+            Margin = new Thickness(1),
+            Padding = new Thickness(1),
+            ColumnSpacing = 2,
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            RowSpacing = 1,
+            ColumnDefinitions = new ColumnDefinitionCollection
+            {
+                new ColumnDefinition(new GridLength(90)),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(new GridLength(90)),
+                new ColumnDefinition(new GridLength(50)),
+                new ColumnDefinition(new GridLength(50))
+            },
+            RowDefinitions = new RowDefinitionCollection
+            {
+                new RowDefinition(new GridLength(30))
+            }
+        };
+        GEns.Add(CreateHeaderLabel("Date"), 0);
+        GEns.Add(CreateHeaderLabel("Cours"), 1);
+        GEns.Add(CreateHeaderLabel("Groupes"), 2);
+        GEns.Add(CreateHeaderLabel("Justif."), 3);
+        GEns.Add(CreateHeaderLabel("Ratt."), 4);
+        GAbsences.Add(GEns);
+
+        ListAbsEns = new ListView
+        {
+            RowHeight = 50,
+            SeparatorColor = Colors.Black,
+            SeparatorVisibility = SeparatorVisibility.Default,
+            ItemTemplate = new DataTemplate(LoadAbsEnsTemplate)
+        };
+        ListAbsEns.ItemSelected += ListAbsEns_ItemSelected;
+        GAbsences.Add(ListAbsEns);
+        Tab1Content.Add(GAbsences);
+        tabsGrid.Add(Tab1Content);
+
+        // Supervision absences
+        Tab2Content = CreateTabContent(false);
+
+        var survStack = new StackLayout();
+
+        LabelSurv = new Label
+        {
+            Padding = new Thickness(25),
+            FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+            HorizontalOptions = LayoutOptions.Center,
+            Text = "Aucune absence.",
+            TextColor = Colors.Black,
+            VerticalOptions = LayoutOptions.Start
+        };
+        survStack.Add(LabelSurv);
+
+        GSurvs = new StackLayout();
+
+        var survHeader = new Grid
+        {
+            Margin = new Thickness(0),
+            ColumnSpacing = 1,
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            RowSpacing = 1,
+            ColumnDefinitions = new ColumnDefinitionCollection
+            {
+                new ColumnDefinition(new GridLength(25)),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(new GridLength(90)),
+                new ColumnDefinition(new GridLength(80)),
+                new ColumnDefinition(new GridLength(50))
+            },
+            RowDefinitions = new RowDefinitionCollection
+            {
+                new RowDefinition(new GridLength(33))
+            }
+        };
+        survHeader.Add(CreateHeaderLabel("N"), 0);
+        survHeader.Add(CreateHeaderLabel("Session"), 1);
+        survHeader.Add(CreateHeaderLabel("date"), 2);
+        survHeader.Add(CreateHeaderLabel("Séances"), 3);
+        survHeader.Add(CreateHeaderLabel("Justif."), 4);
+        GSurvs.Add(survHeader);
+
+        ListAbsSurv = new ListView
+        {
+            RowHeight = 50,
+            SeparatorVisibility = SeparatorVisibility.Default,
+            ItemTemplate = new DataTemplate(LoadAbsSurvTemplate)
+        };
+        GSurvs.Add(ListAbsSurv);
+        survStack.Add(GSurvs);
+        Tab2Content.Add(survStack);
+        tabsGrid.Add(Tab2Content);
+
+        // Leave
+        Tab3Content = CreateTabContent(false);
+
+        LabelConges = new Label
+        {
+            Padding = new Thickness(60),
+            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+            HorizontalOptions = LayoutOptions.Center,
+            Text = "Aucun congé enregistré.",
+            TextColor = Colors.Red,
+            VerticalOptions = LayoutOptions.Start
+        };
+        Tab3Content.Add(LabelConges);
+
+        GConges = new StackLayout();
+
+        var congesHeader = new Grid
+        {
+            Margin = new Thickness(0),
+            ColumnSpacing = 1,
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            RowSpacing = 1,
+            ColumnDefinitions = new ColumnDefinitionCollection
+            {
+                new ColumnDefinition(new GridLength(25)),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(new GridLength(75)),
+                new ColumnDefinition(new GridLength(100)),
+                new ColumnDefinition(new GridLength(100))
+            },
+            RowDefinitions = new RowDefinitionCollection
+            {
+                new RowDefinition(new GridLength(30))
+            }
+        };
+        congesHeader.Add(CreateHeaderLabel("N"), 0);
+        congesHeader.Add(CreateHeaderLabel("Motif"), 1);
+        congesHeader.Add(CreateHeaderLabel("Durée"), 2);
+        congesHeader.Add(CreateHeaderLabel("à partir du"), 3);
+        congesHeader.Add(CreateHeaderLabel("Reprise"), 4);
+        GConges.Add(congesHeader);
+
+        ListConges = new ListView
+        {
+            RowHeight = 60,
+            SeparatorVisibility = SeparatorVisibility.Default,
+            ItemTemplate = new DataTemplate(LoadCongesTemplate)
+        };
+        GConges.Add(ListConges);
+        Tab3Content.Add(GConges);
+        tabsGrid.Add(Tab3Content);
+
+        scroll.Content = tabsGrid;
+        mainGrid.Add(scroll, 0, 1);
+        Grid.SetColumnSpan(scroll, 3);
+        root.Add(mainGrid);
+
+        activity = new ActivityIndicator
+        {
+            BackgroundColor = Colors.Transparent,
+            IsEnabled = false,
+            IsRunning = false,
+            IsVisible = false
+        };
+        AbsoluteLayout.SetLayoutBounds(activity, new Rect(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+        AbsoluteLayout.SetLayoutFlags(activity, AbsoluteLayoutFlags.PositionProportional);
+        root.Add(activity);
+
+        Content = root;
+    }
+
+    private static Grid CreateTabContent(bool isVisible)
+    {
+        return new Grid
+        {
+            Margin = new Thickness(0, 10, 0, 0),
+            Padding = new Thickness(2),
+            HorizontalOptions = LayoutOptions.Fill,
+            IsVisible = isVisible,
+            VerticalOptions = LayoutOptions.Fill
+        };
+    }
+
+    private static Label CreateHeaderLabel(string text)
+    {
+        return new Label
+        {
+            BackgroundColor = Color.FromArgb("#414141"),
+            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            HorizontalTextAlignment = TextAlignment.Center,
+            Text = text,
+            TextColor = Colors.White,
+            VerticalOptions = LayoutOptions.FillAndExpand,
+            VerticalTextAlignment = TextAlignment.Center
+        };
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.Maui.Controls;
+
+namespace SOLDETRO.Views
+{
+    public partial class PageProfileEns : ContentPage
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using Microsoft.Maui.Controls;
+
+namespace SOLDETRO.Views;
+
+public partial class PageStages : ContentPage
+{
+}

@@ -1,0 +1,78 @@
+/*
+ * Request codes whose values restart at each explicit number and count up between them, which
+ * leaves gaps such as 14, 33 to 34, 40, 42 and 49 to 52.
+ */
+namespace SOLDETRO;
+public enum apiQuery
+{
+    LoadConfig =1,
+    LoadAnneesUniv,
+    LoadSemaines,
+    GetCalUniv,
+    GetNews,
+    GetProfileEns,
+    GetEnsEdT,
+    GetEtuEdT,
+    GetProfileEtu,
+    GetSessionsExamens,
+    GetExams,
+    GetJoursSUrveillace,
+    LoadPlanEtude,
+    UpdateAbsence=15,
+    GetResultatDelib,
+    LoadEpreuves,
+    getMoyennes,
+    getMoyennesUnites,
+    getNotes,
+    GetProfExams,
+    NotesSaisiesOfEpreuve,
+    NotesOfEpreuve,
+    GetExamGroups,
+    GetMessagesDemande,
+    GetDemandes,
+    GetModelDemandes,
+    UpdateDateViewDemande,
+    GetMaxId,
+    GetProfCharge,
+    GetProfRemplacements,
+    LoadSpecialites,
+    GetListeEtudiants=35,
+    getStage=38,
+    GetPFE,
+    GetEnsAbs=41,
+    GetJourScExclus=43,
+    FreeSeances,
+    GetClasses,
+    LoadAllSalles,
+    GetNoteSaisie,
+    GetExamModule,
+    getMatElims=53,
+    GetLesSeancesOf=54,
+    AddNotifications=55,
+    getFilieres=56,
+    delRattrapage=57,
+    addRattrapage=58,
+    saveNote=59,
+    addDemande=60,
+    delDemande=61,
+    addDemandeMessage=62,
+	updateEtuProfile =63,
+	updateEnsProfile =64,
+    getReleveNotes=65,
+    getAbsencesEtu=66,
+    delFile=67,
+    getNotifs=68,
+    /// <summary>
+    /// Counting on from getNotifs at 68, GetNextExams is 69 and Logout ends at 76; inserting a
+    /// member above any implicit one shifts every later implicit value.
+    /// </summary>
+    GetNextExams,
+    checkQRResult,
+    GetNotesSaisies,
+    WriteFCMToken,
+    ChangePassword,
+    checkQRDepotPFE,
+    saveDepotFinal,
+	Logout
+
+}
