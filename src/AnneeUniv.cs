@@ -5,8 +5,6 @@
 using SOLDETRO.Helpers;
 using Microsoft.Maui.ApplicationModel.Communication;
 using SkiaSharp;
-using SOLDETRO.Classes;
-using SOLDETRO.Pages;
 using Microsoft.Maui.Graphics;
 using SOLDETRO.Models;
 

@@ -22,12 +22,12 @@ public partial class App : Application
              if (view is Microsoft.Maui.Controls.Entry entry &&
                  entry.ClassId == "NoteInput")
              {
-                 handler.PlatformView.InputType =
+                 ((AndroidX.AppCompat.Widget.AppCompatEditText)handler.PlatformView).InputType =
                      Android.Text.InputTypes.ClassNumber |
                      Android.Text.InputTypes.NumberFlagDecimal |
                      Android.Text.InputTypes.NumberFlagSigned;
 
-                 handler.PlatformView.KeyListener =
+                 ((AndroidX.AppCompat.Widget.AppCompatEditText)handler.PlatformView).KeyListener =
                      Android.Text.Method.DigitsKeyListener.GetInstance("0123456789.,");
              }
          });
@@ -61,7 +61,7 @@ public partial class App : Application
             else
             {
                 Tools.CurrentUser = NewUser;
-                loginType LType = (NewUser.pwdChange) ? loginType.ChngPwd : loginType.Login;
+                loginType LType = (NewUser.pwdChange) ? loginType.ChangePwd : loginType.Login;
                     MainPage = new LoginPage(LType);
                 }
             }
@@ -104,7 +104,7 @@ public partial class App : Application
     }
     static async Task<UserInfos> LoadStoredInfos()
     {
-        UserInfos res;
+        UserInfos res = new UserInfos();
         if (PreferenceHelper.Get("id", "0") == "0")
         {
             return new UserInfos { id = "0", isLoggedin = false };

@@ -1,9 +1,7 @@
 using SOLDETRO.Models;
-using SOLDETRO.Styles;
 using SOLDETRO.ViewModels;
 using SOLDETRO.Views;
 using System;
-using System.Runtime.Intrinsics.X86;
 
 
 namespace SOLDETRO;
@@ -68,7 +66,7 @@ public partial class AppShell : Shell
 
         foreach (MasterPageItem mpi in Tools.CurrentUser.Menus)
         {
-            if (mpi.ActionType == MasterPageItemType.Logout)
+            if (mpi.ActionType == MasterPageItemType.Quitter)
             {
                 this.Items.Add(CreateItemMenu(mpi));
             }

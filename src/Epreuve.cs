@@ -4,7 +4,6 @@
  */
 using SOLDETRO.Helpers;
 using System.Text.Json.Serialization;
-using SOLDETRO.Classes;
 
 namespace SOLDETRO;
 

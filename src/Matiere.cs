@@ -3,7 +3,6 @@
  * credits and evaluation regime, ordered by Nom.
  */
 using SOLDETRO.Helpers;
-using SOLDETRO.Classes;
 
 namespace SOLDETRO;
 

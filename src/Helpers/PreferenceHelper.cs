@@ -38,6 +38,21 @@ namespace SOLDETRO.Helpers
             }
         }
 
+        public static void Set<T>(string key, T value)
+        {
+            switch (value)
+            {
+                case string v: Preferences.Set(key, v); break;
+                case int v: Preferences.Set(key, v); break;
+                case bool v: Preferences.Set(key, v); break;
+                case double v: Preferences.Set(key, v); break;
+                case float v: Preferences.Set(key, v); break;
+                case long v: Preferences.Set(key, v); break;
+                case DateTime v: Preferences.Set(key, v); break;
+                default: throw new NotSupportedException($"Type {typeof(T)} non supporté pour Preferences.Set");
+            }
+        }
+
         public static void Remove(string key)
         {
             if (Preferences.ContainsKey(key))

@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 using SOLDETRO.Models;
 using SOLDETRO.ViewModels;
 using System;
@@ -96,7 +98,7 @@ namespace SOLDETRO.Views
 
         void OnBackClicked(object sender, EventArgs e)
         {
-            MessagingCenter.Send<AbsenceDetail, List<AbSEnsItem>>(this, "RefreshListView", Tools.lEnsAbs);
+            WeakReferenceMessenger.Default.Send(new ValueChangedMessage<List<AbSEnsItem>>(Tools.lEnsAbs), "RefreshListView");
             Application.Current.MainPage.Navigation.PopModalAsync();
         }
 

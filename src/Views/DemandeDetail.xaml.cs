@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 using SOLDETRO.Models;
 using System.Web;
 using System;
@@ -191,7 +193,7 @@ public partial class DemandeDetail : ContentPage
 
                 Tools.LesDemandes = Tools.ConvertDemandes2Items(Tools.demandes);
 
-                MessagingCenter.Send<DemandeDetail, List<DemandeItem>>(this, "RefreshListView", Tools.LesDemandes);
+                WeakReferenceMessenger.Default.Send(new ValueChangedMessage<List<DemandeItem>>(Tools.LesDemandes), "RefreshListView");
                 Application.Current.MainPage.Navigation.PopModalAsync();
             }
         }

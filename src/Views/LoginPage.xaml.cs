@@ -141,6 +141,7 @@ public partial class LoginPage : ContentPage
         PreferenceHelper.Set("fullname", fullname);
 
         PreferenceHelper.Set("gmail", user.GMail);
+        PreferenceHelper.Set("utoken", user.utoken);
 
         await SecureStorageHelper.SaveAsync("username", user.Username);
         await SecureStorageHelper.SaveAsync("password", user.Password);

@@ -137,7 +137,7 @@ public partial class MainPage : ContentPage
         //CheckNotifs
         private async void CheckNotifs()
         {
-            var result = await Tools.getNotifs(PreferenceHelper.Get("id", "0"), PreferenceHelper.Get("datelastpost", DateTime.Now), PreferenceHelper.Get("datelastdemande", DateTime.Now), PreferenceHelper.Get("datelastabsence", DateTime.Now));
+            var result = await Tools.getNotifs(PreferenceHelper.Get("id", "0"), PreferenceHelper.Get("datelastpost", DateTime.Now), PreferenceHelper.Get("datelastdemandesview", DateTime.Now), PreferenceHelper.Get("datelastabsview", DateTime.Now));
             var notifs = Tools.GetNewNotifsNbre(result.nbres);
             if (notifs.All > 0)
             {
@@ -153,7 +153,7 @@ public partial class MainPage : ContentPage
             var context =(MasterPageItem)((Element)sender).BindingContext;
             switch (context.ActionType)
             {
-                case Models.ActionType.PageNavigation:
+                case MasterPageItemType.NavigatePage:
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
                         var page = context.TargetType;
@@ -261,7 +261,7 @@ public partial class MainPage : ContentPage
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Tiramisu)
             {
                 var permission = Android.Manifest.Permission.PostNotifications;
-                var activity = Platform.CurrentActivity;
+                var activity = MainActivity.Instance;
 
                 if (AndroidX.Core.Content.ContextCompat.CheckSelfPermission(activity, permission) != Android.Content.PM.Permission.Granted)
                 {
@@ -357,7 +357,7 @@ public partial class MainPage : ContentPage
                         var canReportProgress = totalBytes > 0;
 
                         using (var stream = await response.Content.ReadAsStreamAsync())
-                        using (var fileStream = File.Create(destinationFilePath))
+                        using (var fileStream = System.IO.File.Create(destinationFilePath))
                         {
                             var buffer = new byte[16384]; // 16 KB
                             long totalRead = 0;

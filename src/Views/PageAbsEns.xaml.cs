@@ -1,5 +1,4 @@
 using SOLDETRO;
-using SOLDETRO.Classes;
 using SOLDETRO.Models;
 using Microsoft.Maui.Layouts;
 using System.Net.Http;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using SOLDETRO.Classes;
 
 namespace SOLDETRO.Views;
 

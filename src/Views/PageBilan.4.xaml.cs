@@ -2,7 +2,6 @@ using System.Net.Http.Headers;
 using System.ComponentModel;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using System.Drawing;
-using SOLDETRO.FonctionsOutils;
 using SOLDETRO.Helpers;
 using Microsoft.Maui.Graphics.Text;
 using Microsoft.Maui.Storage;

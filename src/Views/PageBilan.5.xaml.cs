@@ -1,7 +1,6 @@
 namespace SOLDETRO.Views;
 
 using SOLDETRO.Models;
-using SOLDETRO.Utilities;
 
 using Microsoft.Maui.Controls;
 public partial class PageBilan : ContentPage

@@ -1,4 +1,3 @@
-using SOLDETRO.Data;
 using SOLDETRO.Models;
 
 namespace SOLDETRO.Views;

@@ -1,4 +1,3 @@
-using SOLDETRO.AppConstants;
 using SOLDETRO.Models;
 using SOLDETRO.ViewModels;
 using Microsoft.Maui.Controls.Shapes;

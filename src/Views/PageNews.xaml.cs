@@ -1,4 +1,3 @@
-using SOLDETRO.Conventers;
 using SOLDETRO.Models;
 using SOLDETRO.Views;
 using System.ComponentModel;
@@ -8,7 +7,6 @@ using SOLDETRO.ViewModels;
 using CommunityToolkit.Maui.Alerts;
 using System.Text.Json;
 using SOLDETRO.Helpers;
-using SOLDETRO.Resources.Fonts;
 using Plugin.Firebase.Analytics;
 using System.Net.Sockets;
 using Microsoft.Maui.Devices.Sensors;

@@ -22,7 +22,6 @@ using Application = Microsoft.Maui.Controls.Application;
 using System.Net.Mail;
 using System.Web;
 using Microsoft.Maui.ApplicationModel;
-using SOLDETRO.Layout;
 using Microsoft.Maui.Storage;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;

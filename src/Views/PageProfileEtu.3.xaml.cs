@@ -1,11 +1,4 @@
 using SOLDETRO;
-using SOLDETRO.Manager;
-using SOLDETRO.Mdl;
-using SOLDETRO.Mdl.Profils;
-using SOLDETRO.MdlHelp;
-using SOLDETRO.Styles;
-using SOLDETRO.ViewModel;
-using SOLDETRO.ViewModel.Profils;
 using Microsoft.Maui.Controls;
 using System.ComponentModel;
 using System.Linq;

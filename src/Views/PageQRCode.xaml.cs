@@ -9,7 +9,6 @@ using SOLDETRO.Platforms.Android;
 using SOLDETRO.Services;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
-using SOLDETRO.Services.Interfaces;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;

@@ -1,6 +1,5 @@
 using SOLDETRO.Helpers;
 using SOLDETRO.Models;
-using SOLDETRO.Protos;
 using SOLDETRO.ViewModels;
 using System;
 using System.Threading.Tasks;

@@ -1,9 +1,0 @@
-/*
- * Menu item kinds Browse and About.
- */
-namespace SOLDETRO.Models;
-public enum MenuItemType
-{
-    Browse,
-    About
-}

@@ -1,0 +1,36 @@
+using Newtonsoft.Json.Linq;
+using SOLDETRO.Device;
+using SOLDETRO.Server;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SOLDETRO.Tests;
+
+/// <summary>Starts the headless phone with a new home folder and the server's data, changed as a test needs.</summary>
+static class Phone
+{
+    public static DeviceHost Start(out string screen, Action<JObject> changeData = null, string home = null)
+    {
+        string data = null;
+        if (changeData != null)
+        {
+            var json = JObject.Parse(System.IO.File.ReadAllText(ServerHost.DefaultData));
+            changeData(json);
+            data = Path.Combine(Directory.CreateTempSubdirectory("soldetro-data").FullName, "data.json");
+            System.IO.File.WriteAllText(data, json.ToString());
+        }
+        var device = new DeviceHost(home, dataFile: data);
+        screen = device.Start();
+        return device;
+    }
+
+    /// <summary>Starts and signs in; returns the home page.</summary>
+    public static DeviceHost SignIn(string user, string password, out string screen, Action<JObject> changeData = null)
+    {
+        var device = Start(out _, changeData);
+        device.Type("UserNameEntry", user);
+        device.Type("PasswordEntry", password);
+        screen = device.Tap("btn_login");
+        return device;
+    }
+}
