@@ -27,7 +27,7 @@ public class DeviceHost : IDisposable
     readonly Queue<string> answers = new();
     readonly List<string> dialogsSinceLastScreen = new();
     readonly List<string> earlierScreens = new();
-    Page lastShown;
+    Page lastShown, appeared;
     MainThread main;
     SynchronizationContext previousContext;
     IMauiContext mauiContext;
@@ -77,19 +77,30 @@ public class DeviceHost : IDisposable
         });
     }
 
-    void AttachPage()
+    void AttachPage() => AttachPage(window.Page);
+
+    /// <summary>Gives a page a handler, as the platform does when it shows it (alerts wait for one).</summary>
+    void AttachPage(Page page)
     {
-        if (window.Page is not Page page || page.Handler != null) return;
+        if (page == null || page.Handler != null) return;
         var handler = new PageHandler();
         handler.SetMauiContext(mauiContext);
         page.Handler = handler;
     }
 
-    /// <summary>Runs an action on the phone's main thread, waits until the app is idle, returns the screen.</summary>
+    /// <summary>Runs an action on the phone's main thread, waits until the app is idle (the page now
+    /// shown has had its Appearing, the one it replaced its Disappearing), returns the screen.</summary>
     public string Do(Action action)
     {
         main.Enqueue(action);
         main.RunUntilIdle(Patience);
+        for (int i = 0; i < 5 && CurrentPage() is Page page && page != appeared; i++)
+        {
+            var gone = appeared;
+            appeared = page;
+            main.Enqueue(() => { AttachPage(page); gone?.SendDisappearing(); page.SendAppearing(); });
+            main.RunUntilIdle(Patience);
+        }
         return Screen();
     }
 

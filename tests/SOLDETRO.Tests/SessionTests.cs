@@ -1,0 +1,116 @@
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using OneSignalSDK.DotNet;
+using SOLDETRO.Device;
+using SOLDETRO.Server;
+
+namespace SOLDETRO.Tests;
+
+public class SessionTests
+{
+    static JObject User(DeviceHost device, string id) =>
+        device.Server.Services.GetRequiredService<Store>().Data["users"].Children<JObject>().First(u => (string)u["id"] == id);
+
+    [Theory]
+    [InlineData("etudiant", "etu2026", "sarra benali", "useruploads/etu_photos/E2023001.jpg")]
+    [InlineData("enseignant", "ens2026", "karim trabelsi", "useruploads/ens_photos/P201.jpg")]
+    [InlineData("gestionnaire", "gest2026", "Leila Mansour mansour", "noavatar.png")]
+    public void SignInShowsTheUsersShellAndMenu(string user, string password, string name, string photo)
+    {
+        using var device = Phone.SignIn(user, password, out string screen);
+        Assert.Contains($"menu: {name} | <", screen);
+        Assert.Contains(photo + ">", screen);
+        Assert.Contains("|| Accueil | Déconnexion", screen);
+        Assert.Contains("ItemsCollectionView list:\n  - Déconnexion", screen);
+    }
+
+    [Theory]
+    [InlineData("etudiant", "wrong", "[alert] Mot de passe incorrect")]
+    [InlineData("personne", "x", "[alert] Utilisateur inconnu")]
+    [InlineData("etudiant", "", "[alert] Champs obligatoires")]
+    public void RefusedSignInShowsTheServersMessageAndStays(string user, string password, string alert)
+    {
+        using var device = Phone.SignIn(user, password, out string screen);
+        Assert.Contains(alert, screen);
+        Assert.StartsWith("=== LoginPage ===", screen);
+    }
+
+    [Fact]
+    public void PasswordToChangeShowsTheMessageThenTheResetForm()
+    {
+        using var device = Phone.SignIn("nouveau", "new2026", out string screen);
+        Assert.Contains("[alert] Mot de passe expiré", screen);
+        Assert.Contains("emailEntry [", screen);
+        Assert.DoesNotContain("btn_login", screen);
+    }
+
+    [Fact]
+    public void ForgotPasswordChecksTheAddressThenAsksTheServer()
+    {
+        using var device = Phone.Start(out _);
+        device.Tap("Mot de passe oublié");
+        device.Type("emailEntry", "not-an-address");
+        Assert.Contains("[alert] ⚠️: Adresse email invalide", device.Tap("btn_reset_send"));
+        device.Type("emailEntry", "nobody@univ.example");
+        Assert.Contains("[alert] ⚠️ Erreur!: Aucun compte", device.Tap("btn_reset_send"));
+        device.Type("emailEntry", "karim.trabelsi@univ.example");
+        string screen = device.Tap("btn_reset_send");
+        Assert.Contains("[alert] ✅: Un e-mail de réinitialisation a été envoyé à karim.trabelsi@univ.example", screen);
+        Assert.Contains("btn_login", screen);
+        Assert.Single(device.Server.Services.GetRequiredService<Store>().Data["reset_requests"]);
+    }
+
+    [Fact]
+    public void StoredSignInGoesStraightToTheShellUntilSignOut()
+    {
+        string home = Directory.CreateTempSubdirectory("soldetro-home").FullName;
+        using (var device = Phone.Start(out _, home: home))
+        {
+            device.Type("UserNameEntry", "enseignant");
+            device.Type("PasswordEntry", "ens2026");
+            device.Tap("btn_login");
+        }
+        using (var device = Phone.Start(out string screen, home: home))
+        {
+            Assert.Contains("menu: karim trabelsi", screen);
+            device.Answer("yes");
+            screen = device.Menu("Déconnexion");
+            Assert.Contains("[alert] Déconnexion: Voulez-vous vous déconnecter ? -> Oui", screen);
+            Assert.Contains("UserNameEntry [<", screen);
+        }
+        using (var device = Phone.Start(out string screen, home: home))
+            Assert.Contains("=== LoginPage ===", screen);
+    }
+
+    [Fact]
+    public void SignOutFromTheHomeTileAsksFirst()
+    {
+        using var device = Phone.SignIn("etudiant", "etu2026", out _);
+        device.Answer("no");
+        Assert.Contains("menu: sarra", device.Tap("Déconnexion"));
+        string screen = device.Tap("Déconnexion");
+        Assert.Contains("[alert] Logout: Voulez-vous quitter votre compte? -> Yes", screen);
+        Assert.Contains("=== LoginPage ===", screen);
+        Assert.Null(Preferences.Get("id", (string)null));
+    }
+
+    [Fact]
+    public void PushSubscriptionReachesTheServer()
+    {
+        using var device = Phone.SignIn("etudiant", "etu2026", out _);
+        Assert.False(string.IsNullOrEmpty(OneSignal.User.PushSubscription.Id));
+        Assert.Equal(OneSignal.User.PushSubscription.Id, (string)User(device, "101")["fcmtoken"]);
+    }
+
+    [Fact]
+    public void NewerVersionOnTheServerIsOffered()
+    {
+        using (var device = Phone.SignIn("etudiant", "etu2026", out string screen))
+            Assert.DoesNotContain("Mise à jour disponible", string.Join("\n", device.Dialogs));
+        using (var device = Phone.SignIn("etudiant", "etu2026", out string screen, data => data["versions"]["versionEtu"] = "1.1.0"))
+        {
+            device.Answer("no");
+            Assert.Contains("[alert] Mise à jour disponible", string.Join("\n", device.Dialogs));
+        }
+    }
+}
