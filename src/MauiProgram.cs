@@ -1,6 +1,8 @@
 /*
  * Builds the MAUI app and keeps its services for the pages that resolve them.
  */
+using SOLDETRO.Platforms.Android;
+
 namespace SOLDETRO;
 
 public static class MauiProgram
@@ -11,6 +13,9 @@ public static class MauiProgram
     {
         var builder = MauiApp.CreateBuilder();
         builder.UseMauiApp<App>();
+        builder.Services.AddSingleton<INotificationManager, AndroidNotificationManager>();
+        builder.Services.AddSingleton<IAudio, AudioService>();
+        builder.Services.AddSingleton<IDeviceInfo, AppVersion>();
         var app = builder.Build();
         Services = app.Services;
         return app;

@@ -1,4 +1,6 @@
 using System;
+using CommunityToolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 using System.ComponentModel;
 using Microsoft.Maui.Controls;
 using SOLDETRO.Models;
@@ -25,7 +27,7 @@ namespace SOLDETRO.Views
 
         private async void Save_Clicked(object sender, EventArgs e)
         {
-            MessagingCenter.Send(this, "AddItem", Item);
+            WeakReferenceMessenger.Default.Send(new ValueChangedMessage<Item>(Item), "AddItem");
             await Navigation.PopModalAsync();
         }
 

@@ -208,8 +208,29 @@ namespace Android.App
         public Android.Content.Intent Intent { get; }
 
         public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags) =>
-            new(context, intent);
+            new(context, intent) { broadcast = false };
 
-        public void Send() => context.StartActivity(Intent);
+        public static PendingIntent GetBroadcast(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags) =>
+            new(context, intent) { broadcast = true };
+
+        private bool broadcast;
+
+        public void Send()
+        {
+            if (broadcast) context.SendBroadcast(Intent);
+            else context.StartActivity(Intent);
+        }
+    }
+
+    public enum AlarmType { RtcWakeup = 0 }
+
+    /// <summary>Alarms: at the time given (milliseconds since 1970, UTC) the pending intent is sent.</summary>
+    public sealed class AlarmManager : Java.Lang.Object
+    {
+        public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
+        {
+            var delay = DateTimeOffset.FromUnixTimeMilliseconds(triggerAtMillis) - DateTimeOffset.UtcNow;
+            Task.Delay(delay > TimeSpan.Zero ? delay : TimeSpan.Zero).ContinueWith(_ => operation.Send());
+        }
     }
 }

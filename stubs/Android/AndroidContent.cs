@@ -11,6 +11,7 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string NotificationService = "notification";
+        public const string AlarmService = "alarm";
         public const string InputMethodService = "input_method";
 
         private static readonly object Gate = new();
@@ -26,6 +27,7 @@ namespace Android.Content
         public Java.Lang.Object GetSystemService(string name) => name switch
         {
             NotificationService => new Android.App.NotificationManager(),
+            AlarmService => new Android.App.AlarmManager(),
             InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
             _ => null,
         };

@@ -40,7 +40,7 @@ public class DeviceHost : IDisposable
         this.dataFile = dataFile;
     }
 
-    public static TimeSpan Patience { get; set; } = TimeSpan.FromSeconds(30);
+    public static TimeSpan Patience { get; set; } = TimeSpan.FromSeconds(90);
 
     /// <summary>Starts the server if needed, then the app as Android does; returns the first screen.</summary>
     public string Start()

@@ -2,7 +2,8 @@
  * Stand-in for the university's web service (it can't be had here). It keeps the data of one JSON
  * file in memory and computes each answer from it; what the app sends is stored there.
  * Paths: POST /api (q = apiQuery number, token, named parameters), POST /login, /reset, /version,
- * /gest, /upload; GET /useruploads/... and /files/... serve uploaded and data files.
+ * /gest, /upload; GET /useruploads/... serves uploaded files and /files/... the files beside the
+ * server (the app's APK).
  */
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
@@ -59,7 +60,7 @@ public static class ServerHost
             return Json(new { result = true, message = "OK" });
         });
         app.MapGet("/useruploads/{**path}", (string path) => ServeFile(Path.Combine(store.UploadDir, "useruploads", path)));
-        app.MapGet("/files/{**path}", (string path) => ServeFile(Path.Combine(store.DataDir, "files", path)));
+        app.MapGet("/files/{**path}", (string path) => ServeFile(Path.Combine(AppContext.BaseDirectory, "files", path)));
         app.Start();
         return app;
     }
@@ -87,14 +88,12 @@ public static class ServerHost
 public class Store
 {
     public JObject Data { get; }
-    public string DataDir { get; }
     public string UploadDir { get; } = Path.Combine(Path.GetTempPath(), "soldetro-server-" + Guid.NewGuid().ToString("N"));
     public Dictionary<string, string> Tokens { get; } = new();
 
     public Store(string file)
     {
         Data = JObject.Parse(File.ReadAllText(file));
-        DataDir = Path.GetDirectoryName(Path.GetFullPath(file));
     }
 }
 

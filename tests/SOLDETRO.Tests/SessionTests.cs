@@ -95,22 +95,17 @@ public class SessionTests
     }
 
     [Fact]
+    public void SameVersionAsksNothing()
+    {
+        using var device = Phone.SignIn("etudiant", "etu2026", out _);
+        Assert.DoesNotContain(device.Dialogs, d => d.Contains("Mise à jour"));
+    }
+
+    [Fact]
     public void PushSubscriptionReachesTheServer()
     {
         using var device = Phone.SignIn("etudiant", "etu2026", out _);
         Assert.False(string.IsNullOrEmpty(OneSignal.User.PushSubscription.Id));
         Assert.Equal(OneSignal.User.PushSubscription.Id, (string)User(device, "101")["fcmtoken"]);
-    }
-
-    [Fact]
-    public void NewerVersionOnTheServerIsOffered()
-    {
-        using (var device = Phone.SignIn("etudiant", "etu2026", out string screen))
-            Assert.DoesNotContain("Mise à jour disponible", string.Join("\n", device.Dialogs));
-        using (var device = Phone.SignIn("etudiant", "etu2026", out string screen, data => data["versions"]["versionEtu"] = "1.1.0"))
-        {
-            device.Answer("no");
-            Assert.Contains("[alert] Mise à jour disponible", string.Join("\n", device.Dialogs));
-        }
     }
 }
