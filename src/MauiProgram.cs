@@ -11,6 +11,7 @@ public static class MauiProgram
     {
         var builder = MauiApp.CreateBuilder();
         builder.UseMauiApp<App>();
+        builder.Services.AddSingleton<IDeviceCalendarService, Platforms.Android.CalendarService>();
         var app = builder.Build();
         Services = app.Services;
         return app;

@@ -52,7 +52,7 @@ namespace SOLDETRO.Views
 
         private async void OnBackClicked(object sender, EventArgs e)
         {
-            await Shell.Current.GoToAsync("PageNews");
+            await Shell.Current.GoToAsync("..");
         }
 
         private async void WebView_Navigating(object sender, WebNavigatingEventArgs args)

@@ -89,6 +89,8 @@ public partial class PageCalendrier : ContentPage
 
     private void ShowCalendrier(Grid g, List<CalItem> Cal)
     {
+        g.Children.Clear();
+        g.ColumnDefinitions.Clear();
         if (Cal.Count > 0)
         {
             #region Supression des limites du Calendrier s'il existe dans l'A.U.

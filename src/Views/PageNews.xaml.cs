@@ -12,7 +12,6 @@ using System.Net.Sockets;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 using OneSignalSDK.DotNet.Core.User;
-using OneSignalSDK.DotNet.Core.Debugging;
 
 namespace SOLDETRO.Views;
 

@@ -181,15 +181,23 @@ namespace Android.Icu.Util
         public void Set(int year, int month, int date)
         {
             DateTime l = Local;
-            SetLocal(new DateTime(year, 1, 1).AddMonths(month).AddDays(date - 1).Add(l.TimeOfDay));
+            SetLocal(year, y => y.AddMonths(month).AddDays(date - 1).Add(l.TimeOfDay));
         }
 
         /// <summary>Sets year, month (0-11), day, hour and minute, keeping the seconds.</summary>
         public void Set(int year, int month, int date, int hourOfDay, int minute)
         {
             DateTime l = Local;
-            SetLocal(new DateTime(year, 1, 1).AddMonths(month).AddDays(date - 1)
+            SetLocal(year, y => y.AddMonths(month).AddDays(date - 1)
                 .AddHours(hourOfDay).AddMinutes(minute).AddSeconds(l.Second).AddMilliseconds(l.Millisecond));
+        }
+
+        /// <summary>From the 1st of January of a year; a year before 1 (which DateTime can't hold) is taken 400-year cycles later, then moved back.</summary>
+        private void SetLocal(int year, Func<DateTime, DateTime> fromNewYear)
+        {
+            int cycles = year < 1 ? (400 - year) / 400 : 0;
+            SetLocal(fromNewYear(new DateTime(year + 400 * cycles, 1, 1)));
+            TimeInMillis -= cycles * 146097L * 86_400_000;
         }
     }
 }

@@ -6,6 +6,7 @@
 using System.Collections;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.Runtime;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Maui.Controls.Internals;
@@ -89,6 +90,8 @@ public class DeviceHost : IDisposable
     public string Do(Action action)
     {
         main.Enqueue(action);
+        main.RunUntilIdle(Patience);
+        CurrentPage(); // a shell page shown by the action is created here: let its Appearing work finish too
         main.RunUntilIdle(Patience);
         return Screen();
     }
@@ -217,6 +220,23 @@ public class DeviceHost : IDisposable
         var dir = Enum.Parse<SwipeDirection>(direction, ignoreCase: true);
         foreach (var swipe in view.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(g => g.Direction.HasFlag(dir)))
             swipe.SendSwiped(view, dir);
+        // A pan on the view or on a view holding it follows the finger; a scroll view holding it scrolls
+        // to its end (up) or its start (down): with no layout here, an upward swipe always moves it on.
+        double dx = dir == SwipeDirection.Left ? -100 : dir == SwipeDirection.Right ? 100 : 0, dy = dir == SwipeDirection.Up ? -100 : dir == SwipeDirection.Down ? 100 : 0;
+        for (Element e = view; e != null && e is not Page; e = e.Parent)
+        {
+            foreach (IPanGestureController pan in (e as View)?.GestureRecognizers.OfType<PanGestureRecognizer>() ?? Enumerable.Empty<PanGestureRecognizer>())
+            {
+                pan.SendPanStarted(e, 1);
+                pan.SendPan(e, dx, dy, 1);
+                pan.SendPanCompleted(e, 1);
+            }
+            if (e is ScrollView scroll && dy != 0)
+            {
+                ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, dy < 0 ? Math.Max(scroll.ScrollY + 1, scroll.ContentSize.Height - scroll.Height) : 0);
+                break;
+            }
+        }
     });
 
     public string Show() => Do(() => { });
@@ -370,6 +390,16 @@ public class DeviceHost : IDisposable
                 }
             throw new ArgumentException($"{target} can't be tapped");
         }
+        foreach (var web in visible.OfType<WebView>())
+            foreach (Match link in Links(web))
+                if (link.Groups[2].Value.Trim() == target || link.Groups[1].Value == target)
+                {
+                    string url = link.Groups[1].Value;
+                    var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
+                    ((IWebViewController)web).SendNavigating(args);
+                    if (!args.Cancel) web.Source = url;
+                    return;
+                }
         foreach (var list in visible.Where(v => v is ItemsView || v is ListView).Cast<View>())
             foreach (var (item, view, text) in Items(list))
                 if (text.Split(" | ").Contains(target) || text.Contains(target, StringComparison.OrdinalIgnoreCase))
@@ -384,8 +414,24 @@ public class DeviceHost : IDisposable
     #region Screen
     static string Text(Label l) => l.FormattedText != null ? l.FormattedText.ToString() : l.Text;
 
+    const string LinkPattern = "<a\\s[^>]*href\\s*=\\s*[\"']([^\"']*)[\"'][^>]*>(.*?)</a>";
+
+    /// <summary>The links of a web view's HTML: groups 1 (address) and 2 (text).</summary>
+    static MatchCollection Links(WebView web) =>
+        Regex.Matches((web.Source as HtmlWebViewSource)?.Html ?? "", LinkPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+    /// <summary>A web view's page as text: the HTML without its tags, a link as its text and address.</summary>
+    static string WebText(WebView web) => web.Source switch
+    {
+        HtmlWebViewSource h => System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(
+            Regex.Replace(h.Html ?? "", LinkPattern, "$2 ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline), "<[^>]+>", " "), "\\s+", " ")).Trim(),
+        UrlWebViewSource u => $"<{u.Url}>",
+        _ => null
+    };
+
     static string Describe(VisualElement v) => v switch
     {
+        WebView w => WebText(w),
         Label l when !string.IsNullOrWhiteSpace(Text(l)) => Text(l).Trim(),
         Entry e => $"[{(string.IsNullOrEmpty(e.Text) ? "<" + e.Placeholder + ">" : e.IsPassword ? new string('*', e.Text.Length) : e.Text)}]",
         Editor e => $"[{(string.IsNullOrEmpty(e.Text) ? "<" + e.Placeholder + ">" : e.Text)}]",

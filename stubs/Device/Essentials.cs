@@ -104,7 +104,7 @@ class DeviceFileSystem : IFileSystem
 }
 
 /// <summary>The launcher and the browser: what the app opens outside itself is printed and kept.</summary>
-class DeviceLauncher : ILauncher, IBrowser
+public class DeviceLauncher : ILauncher, IBrowser
 {
     public static List<string> Opened { get; } = new();
     static Task<bool> Open(string what) { Opened.Add(what); Console.WriteLine($"[opened outside the app] {what}"); return Task.FromResult(true); }

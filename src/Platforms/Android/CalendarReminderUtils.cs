@@ -18,6 +18,7 @@ using Android.Net;
 using Android.Provider;
 using Calendar = Android.Icu.Util.Calendar;
 using Uri = Android.Net.Uri;
+using Color = Android.Graphics.Color;
 using Java.Sql;
 using SOLDETRO.ViewModels;
 using CommunityToolkit.Maui.Behaviors;
