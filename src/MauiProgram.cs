@@ -16,6 +16,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<INotificationManager, AndroidNotificationManager>();
         builder.Services.AddSingleton<IAudio, AudioService>();
         builder.Services.AddSingleton<IDeviceInfo, AppVersion>();
+        builder.Services.AddSingleton<IDeviceCalendarService, CalendarService>();
         var app = builder.Build();
         Services = app.Services;
         return app;

@@ -12,16 +12,22 @@ public class SessionTests
         device.Server.Services.GetRequiredService<Store>().Data["users"].Children<JObject>().First(u => (string)u["id"] == id);
 
     [Theory]
-    [InlineData("etudiant", "etu2026", "sarra benali", "useruploads/etu_photos/E2023001.jpg")]
-    [InlineData("enseignant", "ens2026", "karim trabelsi", "useruploads/ens_photos/P201.jpg")]
-    [InlineData("gestionnaire", "gest2026", "Leila Mansour mansour", "noavatar.png")]
-    public void SignInShowsTheUsersShellAndMenu(string user, string password, string name, string photo)
+    [InlineData("etudiant", "etu2026", "1", "sarra benali", "useruploads/etu_photos/E2023001.jpg")]
+    [InlineData("enseignant", "ens2026", "2", "karim trabelsi", "useruploads/ens_photos/P201.jpg")]
+    [InlineData("gestionnaire", "gest2026", "3", "Leila Mansour mansour", "noavatar.png")]
+    public void SignInShowsTheUsersMenuWhoseEntriesOpenTheirPages(string user, string password, string type, string name, string photo)
     {
         using var device = Phone.SignIn(user, password, out string screen);
         Assert.Contains($"menu: {name} | <", screen);
         Assert.Contains(photo + ">", screen);
-        Assert.Contains("|| Accueil | Déconnexion", screen);
-        Assert.Contains("ItemsCollectionView list:\n  - Déconnexion", screen);
+        var menu = device.Server.Services.GetRequiredService<Store>().Data["menus"][type].OrderBy(m => (int)m["Ordre"]).ToList();
+        Assert.Contains("|| Accueil | " + string.Join(" | ", menu.Select(m => (string)m["Title"])), screen);
+        Assert.EndsWith("  - Déconnexion\nv1.0.0\n", screen);
+        foreach (var entry in menu.Where(m => (string)m["ActionType"] == "NavigatePage"))
+        {
+            device.Menu((string)entry["Title"]);
+            Assert.Equal((string)entry["TargetType"], device.CurrentPage().GetType().Name);
+        }
     }
 
     [Theory]
@@ -92,6 +98,16 @@ public class SessionTests
         Assert.Contains("[alert] Logout: Voulez-vous quitter votre compte? -> Yes", screen);
         Assert.Contains("=== LoginPage ===", screen);
         Assert.Null(Preferences.Get("id", (string)null));
+    }
+
+    [Fact]
+    public void HomeBadgeCountsNewsNewerThanTheLastVisitAndATapClearsIt()
+    {
+        using var device = Phone.SignIn("etudiant", "etu2026", out string screen, data => ((JArray)data["news"]).Add(
+            new JObject { ["Id"] = "99", ["Title"] = "Résultats publiés", ["Groupes"] = new JArray(1), ["DateCreated"] = DateTime.Now.AddHours(1) }));
+        Assert.Contains("  - 1 | Actualités\n", screen);
+        Assert.Equal("PageNews", device.Tap("Actualités").Length > 0 ? device.CurrentPage().GetType().Name : "");
+        Assert.Contains("  - Actualités\n", device.Back());
     }
 
     [Fact]
