@@ -30,8 +30,7 @@ namespace SOLDETRO.Views
         public AbsenceDetail()
         {
             InitializeComponent();
-
-
+            Shell.SetBackButtonBehavior(this, new BackButtonBehavior { Command = new Command(() => OnBackClicked(this, EventArgs.Empty)) });
         }
         protected override void OnAppearing()
         {
@@ -99,7 +98,7 @@ namespace SOLDETRO.Views
         void OnBackClicked(object sender, EventArgs e)
         {
             WeakReferenceMessenger.Default.Send(new ValueChangedMessage<List<AbSEnsItem>>(Tools.lEnsAbs), "RefreshListView");
-            Application.Current.MainPage.Navigation.PopModalAsync();
+            Shell.Current.GoToAsync("..");
         }
 
         private void ProgBtn_Clicked(object sender, EventArgs e)

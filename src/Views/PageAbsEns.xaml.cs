@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 using SOLDETRO;
 using SOLDETRO.Models;
 using Microsoft.Maui.Layouts;
@@ -29,7 +31,112 @@ public partial class PageAbsEns : ContentPage
     public PageAbsEns()
     {
         InitializeComponent();
+        WeakReferenceMessenger.Default.Register<ValueChangedMessage<List<AbSEnsItem>>, string>(this, "RefreshListView", (r, m) => ShowAbsEns(m.Value));
+        try
+        {
+            if (!Tools.isConfigLoaded) Tools.Configs = Tools.LoadConfigs(Tools.Institut);
+            if (!Tools.isAnneeUnivLoaded) Tools.AU = Tools.LoadAnneesUniv(Tools.Configs.annee_univ);
+            absProf abs = Tools.GetEnsAbs(Tools.CurrentUser.Profile_Ens.PiD);
+            Tools.lEnsAbs = abs.Ens ?? new List<AbSEnsItem>();
+            ShowAbsEns(Tools.lEnsAbs);
+            ShowList(abs.Survs ?? new List<AbSSurvItem>(), ListAbsSurv, LabelSurv, GSurvs, (x, c) => x.Clr = c);
+            ShowList(abs.Conges ?? new List<CongeItem>(), ListConges, LabelConges, GConges, (x, c) => x.Clr = c);
+        }
+        catch (Exception ex)
+        {
+            DisplayAlert("Erreur!", ex.Message, "Ok");
+        }
     }
+
+    protected async override void OnAppearing()
+    {
+        base.OnAppearing();
+        MasterPageItem pg = await Tools.GetPageByTargetAsync(GetType());
+        if (pg != null)
+        {
+            Tools.Analytics.LogScreenView(pg.Title_ga4, null);
+            Title = pg.Title;
+        }
+        else
+        {
+            Title = "Absences, Congés & Rattrapages";
+        }
+    }
+
+    void ShowAbsEns(List<AbSEnsItem> list) =>
+        ShowList(list, ListAbsEns, LabelAbsences, GAbsences, (x, c) => x.Clr = c);
+
+    /// <summary>Shows a list with alternating row colours, or its empty-state label when it is empty.</summary>
+    static void ShowList<T>(List<T> list, ListView view, Label empty, StackLayout grid, Action<T, Color> setClr)
+    {
+        for (int i = 0; i < list.Count; i++)
+            setClr(list[i], i % 2 == 0 ? Tools.clr2 : Tools.clr1);
+        view.ItemsSource = null;
+        view.ItemsSource = list;
+        empty.IsVisible = list.Count == 0;
+        grid.IsVisible = list.Count > 0;
+    }
+
+    void ShowTab(int tab)
+    {
+        var buttons = new[] { Tab1Button, Tab2Button, Tab3Button };
+        var contents = new[] { Tab1Content, Tab2Content, Tab3Content };
+        for (int i = 0; i < 3; i++)
+        {
+            contents[i].IsVisible = i == tab;
+            buttons[i].BackgroundColor = Color.FromArgb(i == tab ? "#2196F3" : "#E0E0E0");
+            buttons[i].TextColor = i == tab ? Colors.White : Colors.Black;
+        }
+    }
+
+    private void Tab1Button_Clicked(object sender, EventArgs e) => ShowTab(0);
+
+    private void Tab2Button_Clicked(object sender, EventArgs e) => ShowTab(1);
+
+    private void Tab3Button_Clicked(object sender, EventArgs e) => ShowTab(2);
+
+    private async void ListAbsEns_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+    {
+        if (e.SelectedItem is not AbSEnsItem abs) return;
+        ListAbsEns.SelectedItem = null;
+        NavigationDataService.SelectedAbs = abs;
+        await Shell.Current.GoToAsync("AbsenceDetail");
+    }
+
+    /// <summary>One cell of a row: a label bound to a field of the item, on the row's colour.</summary>
+    static Label RowLabel(string path, int column, TextAlignment align = TextAlignment.Center)
+    {
+        var label = new Label
+        {
+            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+            HorizontalTextAlignment = align,
+            VerticalTextAlignment = TextAlignment.Center,
+            TextColor = Colors.Black
+        };
+        label.SetBinding(Label.TextProperty, path);
+        label.SetBinding(BackgroundColorProperty, "Clr");
+        Grid.SetColumn(label, column);
+        return label;
+    }
+
+    static ViewCell Row(int[] widths, params Label[] cells)
+    {
+        var grid = new Grid { ColumnSpacing = 2, Padding = new Thickness(1) };
+        foreach (int w in widths)
+            grid.ColumnDefinitions.Add(new ColumnDefinition(w == 0 ? GridLength.Star : new GridLength(w)));
+        foreach (var cell in cells)
+            grid.Add(cell);
+        return new ViewCell { View = grid };
+    }
+
+    private object LoadAbsEnsTemplate() => Row(new[] { 90, 0, 90, 50, 50 },
+        RowLabel("date", 0), RowLabel("matiere", 1, TextAlignment.Start), RowLabel("groupes", 2), RowLabel("justifie", 3), RowLabel("rattrapage", 4));
+
+    private object LoadAbsSurvTemplate() => Row(new[] { 25, 0, 90, 80, 50 },
+        RowLabel("N", 0), RowLabel("session", 1, TextAlignment.Start), RowLabel("date", 2), RowLabel("seances", 3), RowLabel("justifie", 4));
+
+    private object LoadCongesTemplate() => Row(new[] { 25, 0, 75, 100, 100 },
+        RowLabel("N", 0), RowLabel("Motif", 1, TextAlignment.Start), RowLabel("NJours", 2), RowLabel("From", 3), RowLabel("Reprise", 4));
 
     private void InitializeComponent()
     {

@@ -216,7 +216,7 @@ public partial class PageProfileEns : ContentPage
             //date naissance
             if (DateNaissP.Date != Tools.CurrentUser.Profile_Ens.date_naissance)
             {
-                prf.date_naissance = DateNaissP.Date;
+                prf.date_naissance = DateNaissP.Date.Value;
             }
             //sexe
             LeSexe sexe;
@@ -294,14 +294,14 @@ public partial class PageProfileEns : ContentPage
 
             if (DatePassage.Date != Tools.CurrentUser.Profile_Ens.Date_Passage_Grade)
             {
-                prf.Date_Passage_Grade = DatePassage.Date;
+                prf.Date_Passage_Grade = DatePassage.Date ?? Tools.DateTimeNulle;
             }
             // date Titularisation enseignant
 
 
             if (DateTitul.Date != Tools.CurrentUser.Profile_Ens.Date_Titularisation)
             {
-                prf.Date_Titularisation = DateTitul.Date;
+                prf.Date_Titularisation = DateTitul.Date ?? Tools.DateTimeNulle;
             }
             // Both the edited prf and the current profile are passed to the server update; the
             // stored profile is replaced only when it returns true.

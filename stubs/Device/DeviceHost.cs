@@ -345,7 +345,6 @@ public class DeviceHost : IDisposable
         var tap = Visible(view).OfType<View>().SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Select(g => (v, g))).FirstOrDefault();
         if (list is ListView lv)
         {
-            lv.SelectedItem = item;
             var items = Source(lv).ToList();
             lv.NotifyRowTapped(0, items.IndexOf(item), new ViewCell { View = view, BindingContext = item });
         }

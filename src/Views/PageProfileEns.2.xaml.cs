@@ -1,8 +1,0 @@
-using Microsoft.Maui.Controls;
-
-namespace SOLDETRO.Views
-{
-    public partial class PageProfileEns : ContentPage
-    {
-    }
-}
