@@ -63,6 +63,7 @@ public class DeviceHost : IDisposable
         Preferences.Set("server", ServerUrl);
         return Do(() =>
         {
+            NewProcess();
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
             var activity = new MainActivity();
@@ -76,6 +77,27 @@ public class DeviceHost : IDisposable
             window.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Window.Page)) AttachPage(); };
             AttachPage();
         });
+    }
+
+    static List<(FieldInfo field, object value)> firstStatics;
+
+    /// <summary>Android starts the app in a new process: the app's static fields get back the values
+    /// they had at the first start (a list gets a new copy of what it held then).</summary>
+    static void NewProcess()
+    {
+        var fields = typeof(MainApplication).Assembly.GetTypes()
+            .Where(t => !t.Name.Contains('<') && !t.IsGenericTypeDefinition)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly);
+        static object Fresh(object value) => value is IList list && !list.GetType().IsArray
+            ? Activator.CreateInstance(list.GetType(), list) : value;
+        if (firstStatics == null)
+        {
+            firstStatics = fields.Select(f => (f, Fresh(f.GetValue(null)))).ToList();
+            return;
+        }
+        foreach (var (field, value) in firstStatics)
+            field.SetValue(null, Fresh(value));
     }
 
     void AttachPage() => AttachPage(window.Page);
@@ -363,7 +385,6 @@ public class DeviceHost : IDisposable
         var tap = Visible(view).OfType<View>().SelectMany(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Select(g => (v, g))).FirstOrDefault();
         if (list is ListView lv)
         {
-            lv.SelectedItem = item;
             var items = Source(lv).ToList();
             lv.NotifyRowTapped(0, items.IndexOf(item), new ViewCell { View = view, BindingContext = item });
         }
