@@ -4,6 +4,8 @@ namespace SOLDETRO.Views;
 
 public partial class PageBilan : ContentPage
 {
+    BilanCharge charges;
+
 	public PageBilan()
 	{
 		InitializeComponent();

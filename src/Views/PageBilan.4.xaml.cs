@@ -13,8 +13,6 @@ using Microsoft.Maui.Graphics;
 
 namespace SOLDETRO.Views;
 
-[XamlFilePath("Views\\PageBilan.xaml")]
-[DesignTimeVisible(false)]
 public partial class PageBilan : ContentPage
 {
     private sealed class PageState

@@ -1,5 +1,4 @@
 using SOLDETRO.ViewModels;
-using Tools = SOLDETRO.Helpers.Tools;
 namespace SOLDETRO.Views;
 
 public partial class PageNotes: ContentPage

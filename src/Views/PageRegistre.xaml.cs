@@ -79,7 +79,7 @@ public partial class PageRegistre : ContentPage
             var indx = 0;
             for (int i = 0; i < wCells.Count; i++)
             {
-                cell? item = wCells[i];
+                cell item = wCells[i];
                 PickMod.Items.Add(item.texte);
                 if (item.current) indx = i;
             }
@@ -163,7 +163,7 @@ public partial class PageRegistre : ContentPage
         List<string> AbsL = new List<string>();
         for (int i = 0; i < stds.Count; i++)
         {
-            Etu_Abs? std = stds[i];
+            Etu_Abs std = stds[i];
             if (chks[i].IsChecked)
             {
                 AbsL.Add(std.NCE);
