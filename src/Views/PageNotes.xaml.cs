@@ -49,6 +49,10 @@ public partial class PageNotes: ContentPage
     }
     private async void ShowEpreuves()
     {
+        if (!Tools.isConfigLoaded)
+        {
+            Tools.Configs = Tools.LoadConfigs(Tools.Institut);
+        }
         if (!Tools.isAnneeUnivLoaded)
         {
             Tools.AU = Tools.LoadAnneesUniv(Tools.Configs.annee_univ);
