@@ -1,5 +1,8 @@
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
+using SOLDETRO.Device;
+using SOLDETRO.Server;
 
 namespace SOLDETRO.Tests;
 
@@ -7,6 +10,9 @@ namespace SOLDETRO.Tests;
 public class TeacherTests
 {
     static string Day(DateTime d) => d.ToString("yyyy-MM-ddT00:00:00");
+
+    static IEnumerable<string> StoredAbsences(DeviceHost device) =>
+        device.Server.Services.GetRequiredService<Store>().Data["registre_absences"].Select(a => (string)a["cid"] + " " + (string)a["NCE"]).Order();
 
     [Fact]
     public void ExamsShowTheNextSessionHisExamsAndHisInvigilation()
@@ -84,27 +90,27 @@ public class TeacherTests
     [Fact]
     public void RollCallStoresTheAbsentsOfTheCurrentSessionAndLocksOldOnes()
     {
-        // One weekly session today from midnight, in this week and in a week three weeks ago.
+        // One timetable session today from midnight, in this week and in a week three weeks ago.
         var today = DateTime.Today;
         var monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
         using var device = Phone.SignIn("enseignant", "ens2026", out _, data =>
         {
             var au = (JObject)data["annees_univ"][0];
             au["Seances_semestre1"] = JArray.Parse("[[\"00:00\", \"01:30\"]]");
-            au["LesSemaines"] = new JArray(
-                new JObject { ["Calendrier_id"] = 1, ["Semestre"] = 1, ["N"] = 1, ["Lundi"] = Day(monday.AddDays(-21)) },
-                new JObject { ["Calendrier_id"] = 1, ["Semestre"] = 1, ["N"] = 2, ["Lundi"] = Day(monday) });
-            data["registre_seances"] = new JArray(new JObject
+            au["AllLundis"] = new JArray(
+                new JObject { ["Semestre"] = 1, ["Calendrier_id"] = 1, ["Date_Lundi"] = Day(monday.AddDays(-21)), ["Titre"] = "S1 - Semaine 1" },
+                new JObject { ["Semestre"] = 1, ["Calendrier_id"] = 1, ["Date_Lundi"] = Day(monday), ["Titre"] = "S1 - Semaine 2" });
+            data["edt"] = new JArray(new JObject
             {
-                ["id"] = "RS1", ["pid"] = "P201", ["semestre"] = 1, ["jour"] = (today - monday).Days + 1, ["sc"] = 1,
-                ["module"] = "Algorithmique", ["type"] = "Cours", ["groupe"] = "G1"
+                ["id"] = 1, ["semestre"] = 1, ["Jour"] = (today - monday).Days + 1, ["seance"] = 1, ["Mat_str"] = "Algorithmique", ["Type"] = "CM",
+                ["salle"] = "Amphi A", ["pid"] = "P201", ["groupes_id"] = new JArray("G1"), ["Groupes"] = "G1"
             });
             data["registre_absences"] = new JArray();
         });
 
         string screen = device.Menu("Registre d'appel");
-        Assert.Contains("PickWeek Semaine: <S1 - Semaine 2 (" + monday.ToString("dd/MM/yyyy") + ")>", screen);
-        Assert.Contains("S1 : Algorithmique (Cours, G1)>", screen);
+        Assert.Contains("PickWeek Semaine: <S1 - Semaine 2>", screen);
+        Assert.Contains("S1 : Algorithmique (CM, G1)>", screen);
         Assert.Equal(3, screen.Split('\n').Count(l => l.Trim() == "[ ]"));
         Assert.True(((Button)device.CurrentPage().FindByName("btn_save")).IsEnabled);
 
@@ -112,12 +118,10 @@ public class TeacherTests
         Assert.Equal(3, screen.Split('\n').Count(l => l.Trim() == "[x]"));
         screen = device.Tap("btn_save");
         Assert.Contains("[alert] Registre d'appel: Les absences sont enregistrés avec succès!", screen);
-
-        // The next load shows what the server stored; one absence out of two sessions eliminates (20 %).
-        device.Menu("Accueil");
-        screen = device.Menu("Registre d'appel").Replace("\r", "");
-        Assert.Contains("Haddad Omar\n[x]\nRedoublant\nG1\n1 (E)", screen);
-        Assert.Equal(3, screen.Split('\n').Count(l => l.Trim() == "[x]"));
+        string cid = "1|" + today.ToString("yyyy-MM-dd");
+        Assert.Equal(new[] { cid + " E2023001", cid + " E2023002", cid + " E2023003" }, StoredAbsences(device));
+        // The list is loaded again from the server; one absence out of two sessions eliminates (20 %).
+        Assert.Contains("Haddad Omar\n[x]\nRedoublant\nG1\n1 (E)", screen.Replace("\r", ""));
 
         // The session of three weeks ago can't be edited any more: its button is off and saves nothing.
         screen = device.Pick("PickWeek", "Semaine 1");
@@ -125,7 +129,6 @@ public class TeacherTests
         device.Tap("Abs.");
         screen = device.Tap("btn_save");
         Assert.DoesNotContain("[alert]", screen);
-        screen = device.Pick("PickWeek", "Semaine 2");
-        Assert.Contains("Haddad Omar\n[x]\nRedoublant\nG1\n1 (E)", screen.Replace("\r", ""));
+        Assert.Equal(3, StoredAbsences(device).Count());
     }
 }
