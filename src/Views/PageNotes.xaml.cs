@@ -1,5 +1,4 @@
 using SOLDETRO.ViewModels;
-using Tools = SOLDETRO.Helpers.Tools;
 namespace SOLDETRO.Views;
 
 public partial class PageNotes: ContentPage
@@ -50,6 +49,10 @@ public partial class PageNotes: ContentPage
     }
     private async void ShowEpreuves()
     {
+        if (!Tools.isConfigLoaded)
+        {
+            Tools.Configs = Tools.LoadConfigs(Tools.Institut);
+        }
         if (!Tools.isAnneeUnivLoaded)
         {
             Tools.AU = Tools.LoadAnneesUniv(Tools.Configs.annee_univ);
