@@ -60,7 +60,7 @@ public partial class AppShell : Shell
         {
             DisplayAlert("Echec de Connexion!", "Veuillez Vérifier votre connexion! ", "OK");
         }
-        ShellContent accueil = new ShellContent() { Title = "Accueil", ContentTemplate = new DataTemplate(typeof(MainPage)), Icon = "home.png" };
+        ShellContent accueil = new ShellContent() { Title = "Accueil", Route = "MainPage", ContentTemplate = new DataTemplate(typeof(MainPage)), Icon = "home.png" };
         FlyoutItem item = new FlyoutItem() { Title = "Accueil",  Icon = "home.png", Items = { accueil } };
         this.Items.Add(item);
 

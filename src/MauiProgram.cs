@@ -17,6 +17,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<IAudio, AudioService>();
         builder.Services.AddSingleton<IDeviceInfo, AppVersion>();
         builder.Services.AddSingleton<IDeviceCalendarService, CalendarService>();
+        builder.ConfigureMauiHandlers(handlers => handlers.AddHandler<Controls.NumericInput, Platforms.Android.Handlers.NumericInputHandler>());
         var app = builder.Build();
         Services = app.Services;
         return app;

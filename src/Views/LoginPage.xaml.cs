@@ -125,6 +125,7 @@ public partial class LoginPage : ContentPage
                 break;
         }
         Tools.CurrentUser = newuser;
+        Tools.Configs = Tools.LoadConfigs(Tools.Institut);
         StoreInfos(newuser);
         Application.Current.MainPage = new AppShell();
     }

@@ -239,7 +239,7 @@ public partial class PageQRCode : ContentPage
         await Task.Delay(1000);
         if (qr.nce != "") {
             double i = 0;
-            bool a = double.TryParse(tnote.Text.Trim(), out i);
+            bool a = double.TryParse(tnote.Text.Trim().Replace(".", Tools.DSep).Replace(",", Tools.DSep), out i);
             if (!a || (a && i <= 20 && i >= 0))
             {
                 string note;
@@ -307,7 +307,7 @@ public partial class PageQRCode : ContentPage
     {
         Tools.EnableActivityIndicator(activity, true);
         await Task.Delay(1000);
-        gNotes = SOLDETRO.Helpers.Tools.GetNotesSaisies(qr.epreuve_id);
+        gNotes = Tools.GetNotesSaisies(qr.epreuve_id);
          tepreuve2.Text = qr.epreuve_saved;
 
         if (gNotes.Count > 0)
@@ -466,7 +466,7 @@ public partial class PageQRCode : ContentPage
             }
             excelService.InsertDataIntoSheet(tmpfile, "Notes", excelMap);
 
-            var bytes = await File.ReadAllBytesAsync(tmpfile);
+            var bytes = await System.IO.File.ReadAllBytesAsync(tmpfile);
             using var stream = new MemoryStream(bytes);
 
             var result = await FileSaver.Default.SaveAsync(fileName, stream);
@@ -534,7 +534,7 @@ public partial class PageQRCode : ContentPage
         var imm = Android.App.Application.Context.GetSystemService(Android.Content.Context.InputMethodService)
                   as Android.Views.InputMethods.InputMethodManager;
 
-        var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+        var activity = MainActivity.Instance;
         var view = activity.CurrentFocus;
 
         if (imm != null && tnote.Handler?.PlatformView is Android.Views.View platformView)

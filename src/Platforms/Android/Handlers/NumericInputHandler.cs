@@ -7,9 +7,17 @@ namespace SOLDETRO.Platforms.Android.Handlers
 {
     public class NumericInputHandler : EntryHandler
     {
-        protected override AppCompatEditText CreatePlatformView()
+        public static PropertyMapper<NumericInput, NumericInputHandler> NumericMapper = new(Mapper)
         {
-            var editText = base.CreatePlatformView();
+            [nameof(NumericInput.AllowNegative)] = MapAllowNegative,
+            [nameof(NumericInput.AllowFraction)] = MapAllowFraction
+        };
+
+        public NumericInputHandler() : base(NumericMapper) { }
+
+        protected override object CreatePlatformView()
+        {
+            var editText = (AppCompatEditText)base.CreatePlatformView();
             ConfigureNativeInput(editText, (NumericInput)VirtualView);
             return editText;
         }
@@ -31,11 +39,11 @@ namespace SOLDETRO.Platforms.Android.Handlers
 
         public static void MapAllowNegative(NumericInputHandler handler, NumericInput entry)
         {
-            handler.ConfigureNativeInput(handler.PlatformView, entry);
+            handler.ConfigureNativeInput((AppCompatEditText)handler.PlatformView, entry);
         }
         public static void MapAllowFraction(NumericInputHandler handler, NumericInput entry)
         {
-            handler.ConfigureNativeInput(handler.PlatformView, entry);
+            handler.ConfigureNativeInput((AppCompatEditText)handler.PlatformView, entry);
         }
     }
 }
