@@ -3,7 +3,10 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 using Colors = Microsoft.Maui.Graphics.Colors;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using SOLDETRO.Device;
+using SOLDETRO.Server;
 
 namespace SOLDETRO.Tests;
 
@@ -15,6 +18,9 @@ public class QRCodeTests
         screen = device.Menu(menu);
         return device;
     }
+
+    static JObject Stored(DeviceHost device, string list, string key, string value) =>
+        device.Server.Services.GetRequiredService<Store>().Data[list].Children<JObject>().Single(x => (string)x[key] == value);
 
     [Fact]
     public void TeacherScansOwnCopyButNotAnotherTeachersOrAnUnknownCode()
@@ -29,7 +35,7 @@ public class QRCodeTests
         Assert.Contains("Algorithmique - Examen principal", screen);
         Assert.Contains("L1 Informatique", screen);
         Assert.Contains("C1001", screen);
-        Assert.DoesNotContain("Sarra Ben Ali", screen);
+        Assert.DoesNotContain("Sarra Benali", screen);
         Assert.Contains("tnote [<>]", screen);
     }
 
@@ -46,6 +52,8 @@ public class QRCodeTests
         Assert.Contains("tnote [<>]", screen);
         device.Type("tnote", "12,5");
         Assert.Contains("Note enregistrée", device.Tap("Enregistrer"));
+        var saved = Stored(device, "notes_saisies", "nce", "E2023001");
+        Assert.Equal(("EP1", "12.5", "1", "201"), ((string)saved["epreuve"], (string)saved["note"], (string)saved["presence"], (string)saved["user"]));
         device.Tap("Scanner");
         Assert.Contains("tnote [12.5]", device.Scan("C1001"));
     }
@@ -70,6 +78,8 @@ public class QRCodeTests
         Assert.Contains("tnote [11.5]", screen);
         device.Check("ccb");
         Assert.Contains("Note enregistrée", device.Tap("Enregistrer"));
+        var saved = Stored(device, "notes_saisies", "nce", "E2023002");
+        Assert.Equal(("", "3"), ((string)saved["note"], (string)saved["presence"]));
         screen = device.Tap("Notes Saisies");
         Assert.Contains("Algorithmique - Examen principal (L1 Informatique)", screen);
         Assert.Contains("G2\n1\nOmar Haddad\nCB\n", screen.Replace("\r", ""));
@@ -100,7 +110,7 @@ public class QRCodeTests
         using var device = Open("gestionnaire", "gest2026", "Dépôt PFE", out _);
         Assert.Contains("Code inconnu : PFE-0", device.Scan("PFE-0"));
         string screen = device.Scan("PFE-2026-01");
-        Assert.Contains("Sarra Ben Ali, Omar Haddad", screen);
+        Assert.Contains("Sarra Benali, Omar Haddad", screen);
         Assert.Contains("Application mobile de suivi des absences", screen);
         Assert.Contains("Dépôt autorisé", screen);
         Assert.Contains("Non déposé", screen);
@@ -108,6 +118,7 @@ public class QRCodeTests
         Assert.Equal(Colors.Green, page.FindByName<Label>("cenc").TextColor);
         Assert.Equal(Colors.Orange, page.FindByName<Label>("crap").TextColor);
         Assert.Contains("Dépôt enregistré", device.Tap("Confirmer le dépôt final"));
+        Assert.Equal(DateTime.Today, (DateTime)Stored(device, "pfe_depots", "code", "PFE-2026-01")["date_depot"]);
         device.Tap("Scanner");
         Assert.Contains(DateTime.Today.ToString("dd/MM/yyyy"), device.Scan("PFE-2026-01"));
     }
