@@ -178,7 +178,7 @@ public partial class DemandeDetail : ContentPage
 
     void OnBackClicked(object sender, EventArgs e)
     {
-        Application.Current.MainPage.Navigation.PopModalAsync();
+        Shell.Current.GoToAsync("..");
     }
 
 
@@ -194,7 +194,7 @@ public partial class DemandeDetail : ContentPage
                 Tools.LesDemandes = Tools.ConvertDemandes2Items(Tools.demandes);
 
                 WeakReferenceMessenger.Default.Send(new ValueChangedMessage<List<DemandeItem>>(Tools.LesDemandes), "RefreshListView");
-                Application.Current.MainPage.Navigation.PopModalAsync();
+                Shell.Current.GoToAsync("..");
             }
         }
     }

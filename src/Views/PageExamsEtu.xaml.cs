@@ -46,6 +46,7 @@ public partial class PageExamsEtu : ContentPage
     void ShowExams(List<Exam> Exams)
     {
         double txt_size = 12;
+        stack.Clear();
         if (Exams.Count > 0)
         {
 

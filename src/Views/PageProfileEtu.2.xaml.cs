@@ -8,6 +8,14 @@ namespace SOLDETRO.Views;
 
 public partial class PageProfileEtu : ContentPage
 {
+    Label LabelNom, LabelFiliere, LCIN, LNCE, EPrenomFr, ENomFr;
+    ImageButton Profile_Image;
+    ScrollView stack;
+    Entry EPrenomAr, ENomAr, ELieuNaissFr, ELieuNaissAr, EAdresse, ECodeP, EVille, EMobile, EEmail, EParent, EMobileParent;
+    DatePicker DateNaissP;
+    Picker PSexe, PNat, PPays, PGouv, PLien, PAnneeBac, PSection, PSession, PMention;
+    ActivityIndicator activity;
+
     [MemberNotNull(nameof(LabelNom))]
     [MemberNotNull(nameof(LabelFiliere))]
     [MemberNotNull(nameof(Profile_Image))]

@@ -99,7 +99,7 @@ public partial class PageProfileEtu : ContentPage
         PGouv.ItemsSource = Objets.Gouvernorats.Select(x => x.Nom_fr).ToList();
         PGouv.SelectedItem = Tools.CurrentUser.Profile_Etu.Gouvernorat.Nom_fr;
         EMobile.Text = Tools.CurrentUser.Profile_Etu.Mobile;
-        EEmail.Text = Tools.CurrentUser.Profile_Etu.Google_Email;
+        EEmail.Text = Tools.CurrentUser.Profile_Etu.Email;
 
         EParent.Text = Tools.CurrentUser.Profile_Etu.nomparent;
         PLien.ItemsSource = Enum.GetValues(typeof(LienParent));
@@ -129,7 +129,7 @@ public partial class PageProfileEtu : ContentPage
         // connection alert is shown.
         if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
         {
-            Tools.EnableActivityIndicator(activity);
+            Tools.EnableActivityIndicator(activity, true);
             // Waits one second with the activity indicator shown before reading the fields.
             await Task.Delay(1000);
 
@@ -146,7 +146,7 @@ public partial class PageProfileEtu : ContentPage
             }
             if (DateNaissP.Date != Tools.CurrentUser.Profile_Etu.Date_Naissance)
             {
-                prf.Date_Naissance = DateNaissP.Date;
+                prf.Date_Naissance = DateNaissP.Date.Value;
             }
             LeSexe valeur;
             // If the text does not parse, TryParse leaves valeur at the enum's default value,

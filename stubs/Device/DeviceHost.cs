@@ -85,10 +85,20 @@ public class DeviceHost : IDisposable
         page.Handler = handler;
     }
 
+    void Attach(Page page)
+    {
+        if (page.Handler != null) return;
+        var handler = new PageHandler();
+        handler.SetMauiContext(mauiContext);
+        page.Handler = handler;
+    }
+
     /// <summary>Runs an action on the phone's main thread, waits until the app is idle, returns the screen.</summary>
     public string Do(Action action)
     {
         main.Enqueue(action);
+        main.Enqueue(() => CurrentPage()); // a shell page shown by the action is created here, so its handlers run before the screen
+        main.Enqueue(() => Attach(CurrentPage())); // and put on screen: its alerts wait for a handler
         main.RunUntilIdle(Patience);
         return Screen();
     }
