@@ -174,7 +174,7 @@ public static partial class Api
 
     /// <summary>
     /// The students of the session's groups: absent in this session or not, their absences in the
-    /// module, and eliminated once these reach taux_elimination of the module's sessions of the
+    /// module, and eliminated once these reach taux_elimination (a percentage) of the module's sessions of the
     /// semester for their group.
     /// </summary>
     [Query(apiQuery.GetListeEtudiants)]
@@ -186,7 +186,7 @@ public static partial class Api
         var module = r.List("edt").Where(s => s.Value<string>("Mat_str") == seance.Value<string>("Mat_str") && s.Value<int>("semestre") == seance.Value<int>("semestre")).ToList();
         var ids = module.Select(s => s.Value<string>("id")).ToList();
         int weeks = Lundis(Annee(r), seance.Value<int>("semestre")).Count;
-        double taux = r.Data["config"]?.Value<double?>("taux_elimination") ?? 0;
+        double taux = (r.Data["config"]?.Value<double?>("taux_elimination") ?? 0) / 100; // a percentage, as the student page reads it
         return r.List("inscrits").Where(s => groupes.Contains(s.Value<string>("Groupe"))).OrderBy(s => s.Value<string>("Nom")).Select(s =>
         {
             var abs = r.List("registre_absences").Where(a => a.Value<string>("NCE") == s.Value<string>("NCE") && ids.Contains(a.Value<string>("cid").Split('|')[0])).ToList();
