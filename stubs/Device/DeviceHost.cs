@@ -46,6 +46,9 @@ public class DeviceHost : IDisposable
     /// <summary>Starts the server if needed, then the app as Android does; returns the first screen.</summary>
     public string Start()
     {
+        // The app and the in-process server both wait on pool threads (the app's calls are synchronous):
+        // enough of them from the start, so that neither waits for the pool to grow.
+        ThreadPool.SetMinThreads(Math.Max(32, Environment.ProcessorCount), 32);
         if (ServerUrl == null)
         {
             Server = ServerHost.Start(dataFile);
