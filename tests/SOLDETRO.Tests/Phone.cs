@@ -1,3 +1,4 @@
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SOLDETRO.Device;
 using SOLDETRO.Server;
@@ -23,6 +24,9 @@ static class Phone
         screen = device.Start();
         return device;
     }
+
+    /// <summary>The data of the device's in-process server, with what the app stored there.</summary>
+    public static Store Store(DeviceHost device) => device.Server.Services.GetRequiredService<Store>();
 
     /// <summary>Starts and signs in; returns the home page.</summary>
     public static DeviceHost SignIn(string user, string password, out string screen, Action<JObject> changeData = null)

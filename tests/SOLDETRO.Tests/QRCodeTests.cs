@@ -20,7 +20,7 @@ public class QRCodeTests
     }
 
     static JObject Stored(DeviceHost device, string list, string key, string value) =>
-        device.Server.Services.GetRequiredService<Store>().Data[list].Children<JObject>().Single(x => (string)x[key] == value);
+        Phone.Store(device).Data[list].Children<JObject>().Single(x => (string)x[key] == value);
 
     [Fact]
     public void TeacherScansOwnCopyButNotAnotherTeachersOrAnUnknownCode()

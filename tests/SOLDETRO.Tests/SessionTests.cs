@@ -9,7 +9,7 @@ namespace SOLDETRO.Tests;
 public class SessionTests
 {
     static JObject User(DeviceHost device, string id) =>
-        device.Server.Services.GetRequiredService<Store>().Data["users"].Children<JObject>().First(u => (string)u["id"] == id);
+        Phone.Store(device).Data["users"].Children<JObject>().First(u => (string)u["id"] == id);
 
     [Theory]
     [InlineData("etudiant", "etu2026", "1", "sarra benali", "useruploads/etu_photos/E2023001.jpg")]
@@ -20,7 +20,7 @@ public class SessionTests
         using var device = Phone.SignIn(user, password, out string screen);
         Assert.Contains($"menu: {name} | <", screen);
         Assert.Contains(photo + ">", screen);
-        var menu = device.Server.Services.GetRequiredService<Store>().Data["menus"][type].OrderBy(m => (int)m["Ordre"]).ToList();
+        var menu = Phone.Store(device).Data["menus"][type].OrderBy(m => (int)m["Ordre"]).ToList();
         Assert.Contains("|| Accueil | " + string.Join(" | ", menu.Select(m => (string)m["Title"])), screen);
         Assert.EndsWith("  - Déconnexion\nv1.0.0\n", screen);
         foreach (var entry in menu.Where(m => (string)m["ActionType"] == "NavigatePage"))
@@ -63,7 +63,7 @@ public class SessionTests
         string screen = device.Tap("btn_reset_send");
         Assert.Contains("[alert] ✅: Un e-mail de réinitialisation a été envoyé à karim.trabelsi@univ.example", screen);
         Assert.Contains("btn_login", screen);
-        Assert.Single(device.Server.Services.GetRequiredService<Store>().Data["reset_requests"]);
+        Assert.Single(Phone.Store(device).Data["reset_requests"]);
     }
 
     [Fact]

@@ -8,7 +8,6 @@ namespace SOLDETRO.Tests;
 
 public class StudentTests
 {
-    static Store Data(DeviceHost device) => device.Server.Services.GetRequiredService<Store>();
 
     static DeviceHost Student(Action<JObject> changeData = null) => Phone.SignIn("etudiant", "etu2026", out _, changeData);
 
@@ -90,7 +89,7 @@ public class StudentTests
     public void RequestMessagesAndCancellation()
     {
         using var device = Student(d => d["demandes"][0]["created"] = DateTime.Now.AddHours(-1));
-        var d1 = (JObject)Data(device).Data["demandes"][0];
+        var d1 = (JObject)Phone.Store(device).Data["demandes"][0];
         string screen = device.Menu("Mes Demandes");
         Assert.Contains("Attestation de présence | ", screen);
         Assert.Contains("Relevé de notes | 03/11/2026 09:00 | Prête", screen);
@@ -107,7 +106,7 @@ public class StudentTests
         screen = device.Tap("DeleteBtn");
         Assert.Contains("=== Mes Demandes ===", screen);
         Assert.DoesNotContain("Attestation de présence", screen);
-        Assert.DoesNotContain(Data(device).Data["demandes"], d => (string)d["id"] == "D1");
+        Assert.DoesNotContain(Phone.Store(device).Data["demandes"], d => (string)d["id"] == "D1");
     }
 
     [Fact]
@@ -124,7 +123,7 @@ public class StudentTests
     public void ProfileEditAndPhoto()
     {
         using var device = Student(d => d["profiles"]["101"]["photo"] = "old.jpg");
-        var store = Data(device);
+        var store = Phone.Store(device);
         string screen = device.Menu("Mon Profil");
         Assert.Contains("EEmail [sarra.benali@etu.univ.example]", screen);
         Assert.Contains("PSection : <Mathématiques>", screen);

@@ -11,8 +11,6 @@ public class TeacherAbsenceTests
 {
     static readonly DateTime Monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
 
-    static Store Store(DeviceHost device) => device.Server.Services.GetRequiredService<Store>();
-
     /// <summary>Semester 1 runs from ten weeks ago for eighteen weeks, semester 2 after it, whatever today is.</summary>
     static void WeeksAroundToday(JObject data)
     {
@@ -69,7 +67,7 @@ public class TeacherAbsenceTests
         screen = device.Tap("SaveBtn");
         Assert.Contains("Le " + week, screen);
         Assert.Contains("DelBtn (Annuler ce rattrapage)", screen);
-        var stored = Store(device).Data["seances"].Single(s => (string)s["absence"] == "2");
+        var stored = Phone.Store(device).Data["seances"].Single(s => (string)s["absence"] == "2");
         Assert.Equal((Monday.AddDays(14), 4, 2), ((DateTime)stored["date"], (int)stored["seance"], (int)stored["salle"]));
         screen = device.Back();
         Assert.StartsWith("=== Absences & Rattrapages ===", screen);
@@ -78,7 +76,7 @@ public class TeacherAbsenceTests
         device.Tap("Bases de données");
         screen = device.Tap("DelBtn");
         Assert.Contains("Aucun rattrapage programmé.", screen);
-        Assert.DoesNotContain(Store(device).Data["seances"], s => (string)s["absence"] == "2");
+        Assert.DoesNotContain(Phone.Store(device).Data["seances"], s => (string)s["absence"] == "2");
     }
 
     [Fact]
@@ -98,7 +96,7 @@ public class TeacherAbsenceTests
     public void ProfileIsEditedSavedAndItsPhotoReplaced()
     {
         using var device = Phone.SignIn("enseignant", "ens2026", out _, d => d["profiles"]["201"]["Photo"] = "old.jpg");
-        string photos = Path.Combine(Store(device).UploadDir, "useruploads", "ens_photos");
+        string photos = Path.Combine(Phone.Store(device).UploadDir, "useruploads", "ens_photos");
         Directory.CreateDirectory(photos);
         System.IO.File.WriteAllBytes(Path.Combine(photos, "old.jpg"), new byte[] { 1 });
         string screen = device.Menu("Mon profil");
@@ -110,7 +108,7 @@ public class TeacherAbsenceTests
         device.Pick("PSpec", "Réseaux");
         screen = device.Tap("Enregistrer");
         Assert.Contains("[alert] Mise à jour réussie!", screen);
-        var profile = Store(device).Data["profiles"]["201"];
+        var profile = Phone.Store(device).Data["profiles"]["201"];
         Assert.Equal(("55111222", 2), ((string)profile["phone"], (int)profile["SaSpecialite_id"]));
 
         string picture = Path.Combine(Directory.CreateTempSubdirectory().FullName, "me.png");

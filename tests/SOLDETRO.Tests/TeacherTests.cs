@@ -12,7 +12,7 @@ public class TeacherTests
     static string Day(DateTime d) => d.ToString("yyyy-MM-ddT00:00:00");
 
     static IEnumerable<string> StoredAbsences(DeviceHost device) =>
-        device.Server.Services.GetRequiredService<Store>().Data["registre_absences"].Select(a => (string)a["cid"] + " " + (string)a["NCE"]).Order();
+        Phone.Store(device).Data["registre_absences"].Select(a => (string)a["cid"] + " " + (string)a["NCE"]).Order();
 
     [Fact]
     public void ExamsShowTheNextSessionHisExamsAndHisInvigilation()
