@@ -61,6 +61,7 @@ public class DeviceHost : IDisposable
         Essentials.Plug(Home);
         Patches.Apply();
         DependencyService.Register<IFontNamedSizeService, FontSizes>();
+        Patches.PageAppearing = AttachPage;
         Patches.MainPageLeaving = page => { if (page != lastShown) earlierScreens.Add(Render(Unwrap(page))); };
         if (!ServerUrl.EndsWith("/")) ServerUrl += "/";
         Preferences.Set("server", ServerUrl);
@@ -105,10 +106,11 @@ public class DeviceHost : IDisposable
 
     void AttachPage() => AttachPage(window.Page);
 
-    /// <summary>Gives a page a handler, as the platform does when it shows it (alerts wait for one).</summary>
+    /// <summary>Gives a page a handler, as the platform does when it shows it (alerts wait for one), once
+    /// the window has its own (the window's page hands the window's context to the alerts then).</summary>
     void AttachPage(Page page)
     {
-        if (page == null || page.Handler != null) return;
+        if (page == null || page.Handler != null || window?.Handler == null) return;
         var handler = new PageHandler();
         handler.SetMauiContext(mauiContext);
         page.Handler = handler;

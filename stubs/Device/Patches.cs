@@ -2,7 +2,8 @@
  * What MAUI's reference assembly leaves unimplemented and has no hook for: permissions answer as a
  * person allowing them would; a picked file opens from its path; a scroll ends at once. The device
  * also hears of each page that the app puts on screen, so that a page replaced within one command
- * (the loading page) is still shown.
+ * (the loading page) is still shown, and gives a page about to appear its handler, as the platform
+ * has done before a page appears (an alert asked for by a page with none waits for ever).
  */
 using HarmonyLib;
 
@@ -12,6 +13,7 @@ static class Patches
 {
     static bool applied;
     public static Action<Page> MainPageLeaving { get; set; }
+    public static Action<Page> PageAppearing { get; set; }
 
     public static void Apply()
     {
@@ -28,7 +30,10 @@ static class Patches
             harmony.Patch(scroll, postfix: new HarmonyMethod(typeof(Patches), nameof(Scrolled)));
         harmony.Patch(AccessTools.PropertySetter(typeof(Application), nameof(Application.MainPage)),
             prefix: new HarmonyMethod(typeof(Patches), nameof(Leaving)));
+        harmony.Patch(AccessTools.Method(typeof(Page), nameof(Page.SendAppearing)), prefix: new HarmonyMethod(typeof(Patches), nameof(Appearing)));
     }
+
+    static void Appearing(Page __instance) => PageAppearing?.Invoke(__instance);
 
     static void Leaving(Application __instance, Page value)
     {
