@@ -18,20 +18,35 @@ public static partial class Tools
     public static List<groupNotes> GetNotesSaisies(string epreuve) =>
         Query<List<groupNotes>>(apiQuery.GetNotesSaisies, ("epreuve", epreuve));
 
-    static readonly (string word, string digits)[] NumberWords =
+    static readonly Dictionary<string, int> NumberWords = new()
     {
-        ("dix-sept", "17"), ("dix-huit", "18"), ("dix-neuf", "19"), ("zéro", "0"), ("une", "1"), ("un", "1"),
-        ("deux", "2"), ("trois", "3"), ("quatre", "4"), ("cinq", "5"), ("six", "6"), ("sept", "7"), ("huit", "8"),
-        ("neuf", "9"), ("dix", "10"), ("onze", "11"), ("douze", "12"), ("treize", "13"), ("quatorze", "14"),
-        ("quinze", "15"), ("seize", "16"), ("vingt", "20")
+        ["zéro"] = 0, ["un"] = 1, ["une"] = 1, ["deux"] = 2, ["trois"] = 3, ["quatre"] = 4, ["cinq"] = 5, ["six"] = 6,
+        ["sept"] = 7, ["huit"] = 8, ["neuf"] = 9, ["dix"] = 10, ["onze"] = 11, ["douze"] = 12, ["treize"] = 13,
+        ["quatorze"] = 14, ["quinze"] = 15, ["seize"] = 16, ["vingt"] = 20, ["vingts"] = 20, ["trente"] = 30,
+        ["quarante"] = 40, ["cinquante"] = 50, ["soixante"] = 60
     };
 
-    /// <summary>The mark in a dictated text ("12,5", "douze et demi", "quinze virgule cinq"), or "" if none.</summary>
+    /// <summary>A number said in words, from 0 to 99: "dix-sept", "vingt et un", "soixante-quinze", "quatre-vingt-dix".</summary>
+    static readonly Regex SpokenNumber = new(
+        $@"\b(?:{string.Join("|", NumberWords.Keys)})\b(?:(?:[\s-]+et)?[\s-]+(?:{string.Join("|", NumberWords.Keys)})\b)*");
+
+    /// <summary>The value of a number said in words: its words add up, except "quatre-vingt" (4 × 20).</summary>
+    static string SpokenValue(Match number)
+    {
+        int total = 0, last = -1;
+        foreach (Match word in Regex.Matches(number.Value, @"\w+"))
+            if (NumberWords.TryGetValue(word.Value, out int value))
+            {
+                total = last == 4 && value == 20 ? total - 4 + 80 : total + value;
+                last = value;
+            }
+        return total.ToString();
+    }
+
+    /// <summary>The mark in a dictated text ("12,5", "douze et demi", "quinze virgule vingt-cinq"), or "" if none.</summary>
     public static string extractNote(string text)
     {
-        string t = (text ?? "").ToLowerInvariant();
-        foreach (var (word, digits) in NumberWords)
-            t = Regex.Replace(t, $@"\b{word}\b", digits);
+        string t = SpokenNumber.Replace((text ?? "").ToLowerInvariant(), SpokenValue);
         t = Regex.Replace(t, @"(\d+)\s*et\s+demie?\b", "$1.5");
         t = Regex.Replace(t, @"(\d+)\s*(?:virgule|point|[.,])\s*(\d+)", "$1.$2");
         var m = Regex.Match(t, @"\d+(?:\.\d+)?");
