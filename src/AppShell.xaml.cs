@@ -47,7 +47,7 @@ public partial class AppShell : Shell
                     Profile.Source = Photo;
                     break;
                 case TypeUser.Gest:
-                    LabelInfos.Text = Tools.CurrentUser.Profile_Gest.FullName +" "+ Tools.CurrentUser.Profile_Gest.Nom;
+                    LabelInfos.Text = Tools.CurrentUser.Profile_Gest.Prenom + " " + Tools.CurrentUser.Profile_Gest.Nom;
                     if (Tools.CurrentUser.Profile_Gest.Photo != "")
                     {
                         Photo = Tools.PhotosGestUrl + Tools.CurrentUser.Profile_Gest.Photo;
