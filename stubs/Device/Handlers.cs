@@ -17,7 +17,11 @@ class WindowHandler : ElementHandler<IWindow, object>
 
 class PageHandler : ViewHandler<IView, object>
 {
-    public PageHandler() : base(new PropertyMapper<IView, PageHandler>()) { }
+    // A navigation page's new stack is shown at once: its request is finished as it is made.
+    public PageHandler() : base(new PropertyMapper<IView, PageHandler>(), new CommandMapper<IView, PageHandler>
+    {
+        ["RequestNavigation"] = (handler, view, request) => ((IStackNavigation)view).NavigationFinished(((NavigationRequest)request).NavigationStack)
+    }) { }
     protected override object CreatePlatformView() => new object();
 }
 
