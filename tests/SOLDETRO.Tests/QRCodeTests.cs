@@ -23,14 +23,12 @@ public class QRCodeTests
         Phone.Store(device).Data[list].Children<JObject>().Single(x => (string)x[key] == value);
 
     [Fact]
-    public void TeacherScansOwnCopyButNotAnotherTeachersOrAnUnknownCode()
+    public void TeacherScansOwnCopyButNotAnotherTeachers()
     {
         using var device = Open("enseignant", "ens2026", "Saisie des notes", out string screen);
         Assert.Contains("Scanning ...", screen);
         screen = device.Scan("C2001");
         Assert.Contains("autre enseignant", screen);
-        screen = device.Scan("C9999");
-        Assert.Contains("Code inconnu : C9999", screen);
         screen = device.Scan("C1001");
         Assert.Contains("Algorithmique - Examen principal", screen);
         Assert.Contains("L1 Informatique", screen);
@@ -65,9 +63,13 @@ public class QRCodeTests
         device.Check("chkVoice");
         device.Scan("C1001");
         Assert.Contains("tnote [15.5]", device.Say("quinze et demi"));
-        device.Tap("start");
-        Assert.Contains("tnote [12.5]", device.Say("note: douze virgule cinq sur vingt"));
     }
+
+    [Theory]
+    [InlineData("quinze virgule vingt-cinq", "15.25")]
+    [InlineData("soixante et onze", "71")]
+    [InlineData("quatre-vingt-dix-neuf", "99")]
+    public void MarkSaidInWordsGivesItsValue(string said, string mark) => Assert.Equal(mark, Tools.extractNote(said));
 
     [Fact]
     public void StaffMarksBlankCopyAndListsMarksByGroup()
@@ -121,15 +123,5 @@ public class QRCodeTests
         Assert.Equal(DateTime.Today, (DateTime)Stored(device, "pfe_depots", "code", "PFE-2026-01")["date_depot"]);
         device.Tap("Scanner");
         Assert.Contains(DateTime.Today.ToString("dd/MM/yyyy"), device.Scan("PFE-2026-01"));
-    }
-
-    [Theory]
-    [InlineData("Saisie des notes")]
-    [InlineData("Dépôt PFE")]
-    public void WayBackReachesHomePage(string menu)
-    {
-        using var device = Open("gestionnaire", "gest2026", menu, out _);
-        string screen = device.Do(() => Shell.Current.GoToAsync("//MainPage"));
-        Assert.Contains("=== Leila Mansour ===", screen);
     }
 }

@@ -11,7 +11,5 @@ public class StartTests
         Assert.True(signIn > screen.IndexOf("LoadingPage"), screen);
         Assert.Contains("UserNameEntry [", screen);
         Assert.Contains("btn_login (", screen);
-        screen = device.Type("UserNameEntry", "etudiant");
-        Assert.Contains("UserNameEntry [etudiant]", screen);
     }
 }

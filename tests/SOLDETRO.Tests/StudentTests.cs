@@ -112,11 +112,15 @@ public class StudentTests
     [Fact]
     public void OldOrAnsweredRequestCantBeCancelled()
     {
-        using var device = Student(d => d["demandes"][0]["created"] = DateTime.Now.AddHours(-49));
+        using var device = Student(d => (d["demandes"][0]["created"], d["demandes"][1]["created"]) = (DateTime.Now.AddHours(-49), DateTime.Now.AddHours(-1)));
         device.Menu("Mes Demandes");
-        Assert.DoesNotContain("DeleteBtn", device.Tap("Attestation de présence"));
+        string screen = device.Tap("Attestation de présence");
+        Assert.Contains("Votre demande est en cours de traitement.", screen);
+        Assert.DoesNotContain("DeleteBtn", screen);
         device.Back();
-        Assert.DoesNotContain("DeleteBtn", device.Tap("Relevé de notes"));
+        screen = device.Tap("Relevé de notes");
+        Assert.Contains("2025-2026", screen);
+        Assert.DoesNotContain("DeleteBtn", screen);
     }
 
     [Fact]
