@@ -1,7 +1,7 @@
 /*
- * The teacher's absences and their make-up sessions, and his profile. The timetable is "seances":
- * weekly sessions (sem, jour 1 = Monday, seance, pid, groupes, salle) and dated ones (date instead
- * of sem/jour); a make-up session is a dated session with the id of the absence it makes up.
+ * The teacher's absences and their make-up sessions, and his profile. The timetable is "edt", as the
+ * timetable page reads it (slots a day from the year's Seances_semestreN, rooms by name); make-up
+ * sessions are kept in "seances" (date, seance, pid, groupes, salle id, the id of the absence).
  * Rooms are "salles"; teaching absences "absences_ens", invigilation absences "absences_surv",
  * leaves "conges_ens", specialties "specialites".
  */
@@ -12,7 +12,6 @@ namespace SOLDETRO.Server;
 
 public static partial class Api
 {
-    const int SlotsPerDay = 6;
     static readonly string[] Jours = { "Dimanche", "Lundi", "Mardi", "Mercredi", "Jeudi", "Vendredi", "Samedi" };
     /// <summary>The data list of each table the app names.</summary>
     static readonly Dictionary<string, string> Tables = new() { ["sg_seances"] = "seances" };
@@ -21,19 +20,24 @@ public static partial class Api
 
     static JObject Salle(Req r, int id) => r.List("salles").Children<JObject>().FirstOrDefault(s => s.Value<int>("id") == id);
 
-    static List<string> Groupes(JToken s) => s["groupes"]?.Values<string>().ToList() ?? new List<string>();
+    static List<string> Groupes(JToken s) => (s["groupes_id"] ?? s["groupes"])?.Values<string>().ToList() ?? new List<string>();
 
-    /// <summary>The sessions held on a date in a slot: weekly ones of the semester on that weekday, and dated ones.</summary>
-    static IEnumerable<JObject> SessionsAt(Req r, int sem, DateTime date, int seance) =>
-        r.List("seances").Children<JObject>().Where(s => s.Value<int>("seance") == seance &&
-            (s["date"] != null ? s.Value<DateTime>("date").Date == date.Date
-                               : s.Value<int>("sem") == sem && s.Value<int>("jour") == (int)date.DayOfWeek));
+    /// <summary>The sessions a day of the absence's semester, from its year's Seances_semestreN.</summary>
+    static int SlotsPerDay(Req r, JObject abs) => (Annee(r, abs.Value<string>("annee"))?["Seances_semestre" + abs.Value<int>("sem")] as JArray)?.Count ?? 0;
+
+    /// <summary>The sessions held on a date in a slot: those of the timetable in that week of the absence's semester, and make-up ones.</summary>
+    static IEnumerable<JObject> SessionsAt(Req r, JObject abs, DateTime date, int seance)
+    {
+        int n = Lundis(Annee(r, abs.Value<string>("annee")), abs.Value<int>("sem")).Count(l => l.Value<DateTime>("Date_Lundi") <= date);
+        return r.List("edt").Children<JObject>().Where(s => s.Value<int>("semestre") == abs.Value<int>("sem") && s.Value<int>("Jour") == (int)date.DayOfWeek && InWeek(s, n))
+            .Concat(r.List("seances").Children<JObject>().Where(s => s.Value<DateTime>("date").Date == date.Date)).Where(s => s.Value<int>("seance") == seance);
+    }
 
     static bool Busy(IEnumerable<JObject> sessions, string pid, List<string> groupes) =>
         sessions.Any(s => s.Value<string>("pid") == pid || Groupes(s).Intersect(groupes).Any());
 
     static List<JObject> FreeRooms(Req r, IEnumerable<JObject> sessions) =>
-        r.List("salles").Children<JObject>().Where(room => !sessions.Any(s => s.Value<int?>("salle") == room.Value<int>("id"))).ToList();
+        r.List("salles").Children<JObject>().Where(room => !sessions.Any(s => (string)s["salle"] == (string)room["id"] || (string)s["salle"] == (string)room["nom"])).ToList();
 
     static JObject Absence(Req r, string id) =>
         r.List("absences_ens").Children<JObject>().FirstOrDefault(a => a.Value<string>("id") == id && a.Value<string>("pid") == PiD(r));
@@ -98,13 +102,12 @@ public static partial class Api
     {
         var abs = Absence(r, r["absence"]);
         if (abs == null) return new JArray();
-        int sem = abs.Value<int>("sem");
         var groupes = (r["groupes"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
         var free = new List<object>();
         for (var date = r.Date("lundi").Date; date.DayOfWeek != DayOfWeek.Sunday; date = date.AddDays(1))
-            for (int seance = 1; seance <= SlotsPerDay; seance++)
+            for (int seance = 1; seance <= SlotsPerDay(r, abs); seance++)
             {
-                var sessions = SessionsAt(r, sem, date, seance).ToList();
+                var sessions = SessionsAt(r, abs, date, seance).ToList();
                 var rooms = FreeRooms(r, sessions);
                 if (date > DateTime.Today && !Busy(sessions, r["pid"], groupes) && rooms.Count > 0)
                     free.Add(new { ladate = date, seance, Titre = $"{Jours[(int)date.DayOfWeek]} {date:dd/MM} - Séance {seance}", salleslibres = rooms });
@@ -127,8 +130,8 @@ public static partial class Api
         DateTime date = r.Date("date").Date;
         int seance = int.Parse(r["seance"]), salle = int.Parse(r["salle"]);
         var groupes = abs.Value<string>("grps_ids").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
-        var sessions = SessionsAt(r, abs.Value<int>("sem"), date, seance).ToList();
-        if (Busy(sessions, abs.Value<string>("pid"), groupes) || !FreeRooms(r, sessions).Any(s => s.Value<int>("id") == salle))
+        var sessions = SessionsAt(r, abs, date, seance).ToList();
+        if (seance < 1 || seance > SlotsPerDay(r, abs) || Busy(sessions, abs.Value<string>("pid"), groupes) || !FreeRooms(r, sessions).Any(s => s.Value<int>("id") == salle))
             return Reponse(false, "Ce créneau n'est plus libre.");
         r.List("seances").Add(new JObject
         {

@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using SOLDETRO.Device;
@@ -60,6 +61,8 @@ public class TeacherAbsenceTests
         device.Tap("ProgBtn");
         string week = Monday.AddDays(14).ToString("dd/MM/yyyy");
         string screen = device.Pick("PickWeek", week);
+        // The year has five sessions a day: none after the fifth is offered.
+        Assert.Equal(5, ((Picker)device.CurrentPage().FindByName("PickSeance")).Items.Max(s => int.Parse(s.Split(' ').Last())));
         // Monday: slot 1 the teacher teaches, slot 2 the groups have a class, slot 3 all rooms are taken.
         screen = device.Pick("PickSeance", "Lundi");
         Assert.Contains($"<Lundi {Monday.AddDays(14):dd/MM} - Séance 4>", screen);
