@@ -104,8 +104,9 @@ public static partial class Api
         if (abs == null) return new JArray();
         var groupes = (r["groupes"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
         var free = new List<object>();
+        int slots = SlotsPerDay(r, abs);
         for (var date = r.Date("lundi").Date; date.DayOfWeek != DayOfWeek.Sunday; date = date.AddDays(1))
-            for (int seance = 1; seance <= SlotsPerDay(r, abs); seance++)
+            for (int seance = 1; seance <= slots; seance++)
             {
                 var sessions = SessionsAt(r, abs, date, seance).ToList();
                 var rooms = FreeRooms(r, sessions);

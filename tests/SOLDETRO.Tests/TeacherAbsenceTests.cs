@@ -1,5 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using SOLDETRO.Device;
