@@ -41,7 +41,7 @@ public static partial class Api
         int semestre = int.Parse(r["semestre"]);
         int n = r.List("annees_univ").SelectMany(a => a["AllLundis"]?.Children() ?? Enumerable.Empty<JToken>())
             .Where(l => l.Value<int>("Semestre") == semestre).Select(l => l.Value<DateTime>("Date_Lundi")).Distinct().Count(d => d <= lundi);
-        return r.List("edt").Where(e => e.Value<int>("semestre") == semestre && mine(e) && (e["semaines"] is not JArray w || w.Any(x => (int)x == n)))
+        return r.List("edt").Where(e => e.Value<int>("semestre") == semestre && mine(e) && InWeek(e, n))
             .Select(e => new
             {
                 id = e["id"], Mat_str = e["Mat_str"], Type = e["Type"], salle = e["salle"], groupes_id = e["groupes_id"], Groupes = e["Groupes"], semaine = n,
