@@ -194,8 +194,9 @@ public partial class MainPage : ContentPage
                     viewModel.IsRefreshing = true;
                     break;
                 case PageId.Absences_Ens:
+                case PageId.Absences_Etu:
                         PreferenceHelper.Set("datelastabsview", DateTime.Now);
-                        Tools.UpdateMasterPage(PageId.Absences_Ens, u, 0);
+                        Tools.UpdateMasterPage(page, u, 0);
                         viewModel.IsRefreshing = true;
                         break;
                 case PageId.Notes_Ens:
@@ -206,6 +207,11 @@ public partial class MainPage : ContentPage
                 case PageId.Notes_Etu:
                         PreferenceHelper.Set("datelastnotesview", DateTime.Now);
                         Tools.UpdateMasterPage(PageId.Notes_Etu, u, 0);
+                        viewModel.IsRefreshing = true;
+                        break;
+                case PageId.Calendrier_Exam:
+                        PreferenceHelper.Set(Params.datelastexamview, DateTime.Now);
+                        Tools.UpdateMasterPage(PageId.Calendrier_Exam, u, 0);
                         viewModel.IsRefreshing = true;
                         break;
                 case PageId.Demandes:

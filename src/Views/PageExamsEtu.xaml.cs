@@ -1,3 +1,4 @@
+using SOLDETRO.Helpers;
 using SOLDETRO.Models;
 using System.ComponentModel;
 using Microsoft.Extensions.DependencyInjection;
@@ -17,6 +18,7 @@ public partial class PageExamsEtu : ContentPage
     {
         InitializeComponent();
         BindingContext = viewModel = new();
+        PreferenceHelper.Set(Params.datelastexamview, DateTime.Now);
         if (!Tools.isConfigLoaded)
         {
             Tools.Configs = Tools.LoadConfigs(Tools.Institut);

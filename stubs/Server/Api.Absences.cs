@@ -39,6 +39,11 @@ public static partial class Api
     static List<JObject> FreeRooms(Req r, IEnumerable<JObject> sessions) =>
         r.List("salles").Children<JObject>().Where(room => !sessions.Any(s => (string)s["salle"] == (string)room["id"] || (string)s["salle"] == (string)room["nom"])).ToList();
 
+    /// <summary>Adds the teacher's absences to the home page counts.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void AddEnsNotifSources() =>
+        NotifSources.Add((2, r => r.List("absences_ens").Where(a => a.Value<string>("pid") == PiD(r)), "date", "dateabsence"));
+
     static JObject Absence(Req r, string id) =>
         r.List("absences_ens").Children<JObject>().FirstOrDefault(a => a.Value<string>("id") == id && a.Value<string>("pid") == PiD(r));
 

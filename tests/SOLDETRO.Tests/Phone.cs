@@ -29,9 +29,9 @@ static class Phone
     public static Store Store(DeviceHost device) => device.Server.Services.GetRequiredService<Store>();
 
     /// <summary>Starts and signs in; returns the home page.</summary>
-    public static DeviceHost SignIn(string user, string password, out string screen, Action<JObject> changeData = null)
+    public static DeviceHost SignIn(string user, string password, out string screen, Action<JObject> changeData = null, string home = null)
     {
-        var device = Start(out _, changeData);
+        var device = Start(out _, changeData, home);
         device.Type("UserNameEntry", user);
         device.Type("PasswordEntry", password);
         screen = device.Tap("btn_login");

@@ -160,20 +160,32 @@ public class StudentTests
     }
 
     [Fact]
-    public void HomeBadgesCountNewStudentItems()
+    public void HomeBadgesCountWhatIsNewerThanTheLastVisitAndATapClearsIt()
     {
-        using var device = Student(d =>
+        string home = Directory.CreateTempSubdirectory("soldetro-home").FullName;
+        DateTime before = DateTime.Now.AddMinutes(-1);
+        using (var device = Phone.SignIn("etudiant", "etu2026", out _, home: home))
+        {
+            device.Tap("Calendrier des Examens");
+            device.Back();
+            device.Tap("Absences");
+            device.Back();
+        }
+        DateTime visited = DateTime.Now;
+        using (var device = Phone.Start(out string screen, d =>
         {
             d["etu_notes"][0]["date"] = DateTime.Now.AddHours(1);
-            d["etu_exams"][0]["created"] = DateTime.Now.AddHours(1);
-            d["etu_exams"][2]["created"] = DateTime.Now.AddHours(1);
-            d["etu_absences"][0]["date"] = DateTime.Now.AddHours(1);
+            (d["etu_exams"][0]["created"], d["etu_exams"][1]["created"], d["etu_exams"][2]["created"]) = (before, visited, visited);
+            d["etu_absences"][0]["date"] = visited;
             d["demandes"][0]["messages"][0]["When"] = DateTime.Now.AddHours(1);
-        });
-        string screen = device.Show();
-        Assert.Contains("1 | Calendrier des Examens", screen);
-        Assert.Contains("1 | Relevé des Notes", screen);
-        Assert.Contains("1 | Absences", screen);
-        Assert.Contains("1 | Mes Demandes", screen);
+        }, home))
+        {
+            Assert.Contains("1 | Calendrier des Examens", screen);
+            Assert.Contains("1 | Relevé des Notes", screen);
+            Assert.Contains("1 | Absences", screen);
+            Assert.Contains("1 | Mes Demandes", screen);
+            device.Tap("Absences");
+            Assert.Contains("  - Absences\n", device.Back());
+        }
     }
 }

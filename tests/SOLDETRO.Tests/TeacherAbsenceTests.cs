@@ -53,6 +53,20 @@ public class TeacherAbsenceTests
     }
 
     [Fact]
+    public void HomeBadgeCountsAbsencesDatedSinceTheLastVisit()
+    {
+        string home = Directory.CreateTempSubdirectory("soldetro-home").FullName;
+        using (var device = Phone.SignIn("enseignant", "ens2026", out _, home: home))
+        {
+            device.Tap("Absences & Rattrapages");
+            device.Back();
+        }
+        DateTime visited = DateTime.Now;
+        using (var device = Phone.Start(out string screen, d => d["absences_ens"][1]["date"] = visited, home))
+            Assert.Contains("  - 1 | Absences & Rattrapages\n", screen);
+    }
+
+    [Fact]
     public void MakeUpSessionIsSavedShownAndCancelled()
     {
         using var device = OpenAbsences(out _);
