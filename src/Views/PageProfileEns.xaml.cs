@@ -82,12 +82,14 @@ public partial class PageProfileEns : ContentPage
         EPrenomFr.Text = Tools.CurrentUser.Profile_Ens.Prenom ;
         ENomFr.Text = Tools.CurrentUser.Profile_Ens.Nom;
         EPrenomAr.Text = Tools.CurrentUser.Profile_Ens.ArabicName;
-        // The birth date picker is left at its default when the profile holds the Tools.DateNulle
+        // The birth date picker shows no date when the profile holds the Tools.DateNulle
         // sentinel.
         if (Tools.CurrentUser.Profile_Ens.date_naissance != Tools.DateNulle)
         {
             DateNaissP.Date = Tools.CurrentUser.Profile_Ens.date_naissance;
-        };
+        }
+        else
+            DateNaissP.Date = null;
         PSexe.ItemsSource = Enum.GetValues(typeof(LeSexe));
         PSexe.SelectedItem = Tools.CurrentUser.Profile_Ens.Sexe;
         ELieuNaissFr.Text = Tools.CurrentUser.Profile_Ens.lieu_naissance;
@@ -145,6 +147,8 @@ public partial class PageProfileEns : ContentPage
             lPassage.IsVisible = false;
             LTitu.IsVisible = false;
             DateTitul.IsVisible = false;
+            DatePassage.NullableDate = null;
+            DateTitul.NullableDate = null;
             if (Tools.CurrentUser.Profile_Ens.isContractuel)
             {
                 lContrat.Text = Tools.CurrentUser.Profile_Ens.Current_Contrat.Type_Contrat.ToString();
@@ -216,7 +220,7 @@ public partial class PageProfileEns : ContentPage
             //date naissance
             if (DateNaissP.Date != Tools.CurrentUser.Profile_Ens.date_naissance)
             {
-                prf.date_naissance = DateNaissP.Date.Value;
+                prf.date_naissance = DateNaissP.Date ?? prf.date_naissance;
             }
             //sexe
             LeSexe sexe;
@@ -294,14 +298,14 @@ public partial class PageProfileEns : ContentPage
 
             if (DatePassage.Date != Tools.CurrentUser.Profile_Ens.Date_Passage_Grade)
             {
-                prf.Date_Passage_Grade = DatePassage.Date ?? Tools.DateTimeNulle;
+                prf.Date_Passage_Grade = DatePassage.Date ?? prf.Date_Passage_Grade;
             }
             // date Titularisation enseignant
 
 
             if (DateTitul.Date != Tools.CurrentUser.Profile_Ens.Date_Titularisation)
             {
-                prf.Date_Titularisation = DateTitul.Date ?? Tools.DateTimeNulle;
+                prf.Date_Titularisation = DateTitul.Date ?? prf.Date_Titularisation;
             }
             // Both the edited prf and the current profile are passed to the server update; the
             // stored profile is replaced only when it returns true.

@@ -139,4 +139,20 @@ public class TeacherAbsenceTests
         using var uploaded = SKBitmap.Decode(Path.Combine(photos, "P201.jpg"));
         Assert.Equal((200, 260), (uploaded.Width, uploaded.Height));
     }
+
+    [Fact]
+    public void ProfileSaveKeepsTheDatesItDoesNotShow()
+    {
+        using var device = Phone.SignIn("enseignant", "ens2026", out _, d =>
+        {
+            d["profiles"]["201"]["Current_Statut"] = "Vacataire";
+            d["profiles"]["201"]["date_naissance"] = "1900-01-01T00:00:00";
+        });
+        device.Menu("Mon profil");
+        device.Type("EMobile", "55111222");
+        Assert.Contains("[alert] Mise à jour réussie!", device.Tap("Enregistrer"));
+        var profile = Phone.Store(device).Data["profiles"]["201"];
+        Assert.Equal((new DateTime(1900, 1, 1), new DateTime(2019, 9, 1), new DateTime(2012, 9, 1)),
+            ((DateTime)profile["date_naissance"], (DateTime)profile["Date_Passage_Grade"], (DateTime)profile["Date_Titularisation"]));
+    }
 }
