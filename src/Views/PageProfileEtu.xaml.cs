@@ -206,7 +206,7 @@ public partial class PageProfileEtu : ContentPage
                 prf.nomparent = EParent.Text;
             }
             LienParent valeur2;
-            Enum.TryParse<LienParent>(PLien.SelectedItem.ToString(), out valeur2);
+            Enum.TryParse<LienParent>(PLien.SelectedItem?.ToString(), out valeur2);
             if (valeur2 != Tools.CurrentUser.Profile_Etu.parente)
             {
                 prf.parente = valeur2;
@@ -217,7 +217,7 @@ public partial class PageProfileEtu : ContentPage
             }
             // Compared as strings because SelectedItem is a boxed int. The cast back to int is
             // valid because the picker was filled with ints.
-            if (PAnneeBac.SelectedItem.ToString() != Tools.CurrentUser.Profile_Etu.annee_bac.ToString())
+            if (PAnneeBac.SelectedItem?.ToString() != Tools.CurrentUser.Profile_Etu.annee_bac.ToString())
             {
                 if (PAnneeBac.SelectedIndex >= 0) prf.annee_bac = (int)PAnneeBac.SelectedItem;
             }
@@ -226,13 +226,13 @@ public partial class PageProfileEtu : ContentPage
                 if (PSection.SelectedIndex >= 0) prf.Section_bac = Objets.LesBacs[PSection.SelectedIndex];
             }
             LaSession valeur3;
-            Enum.TryParse<LaSession>(PSession.SelectedItem.ToString(), out valeur3);
+            Enum.TryParse<LaSession>(PSession.SelectedItem?.ToString(), out valeur3);
             if (valeur3 != Tools.CurrentUser.Profile_Etu.Session_bac)
             {
                 prf.Session_bac = valeur3;
             }
             Bac_Mention valeur4;
-            Enum.TryParse<Bac_Mention>(PMention.SelectedItem.ToString(), out valeur4);
+            Enum.TryParse<Bac_Mention>(PMention.SelectedItem?.ToString(), out valeur4);
             if (valeur4 != Tools.CurrentUser.Profile_Etu.Mention_bac)
             {
                 prf.Mention_bac = valeur4;

@@ -160,6 +160,20 @@ public class StudentTests
     }
 
     [Fact]
+    public void ProfileSavesAfterAnUnsavedPickOfTheBacYear()
+    {
+        using var device = Student(d => { d["profiles"]["101"]["annee_bac"] = 0; d["profiles"]["101"]["Google_Email"] = "sarra@gmail.example"; });
+        device.Menu("Mon Profil");
+        device.Pick("PAnneeBac", "2020");
+        device.Menu("Accueil");
+        device.Menu("Mon Profil");
+        device.Type("EAdresse", "5 avenue Habib Bourguiba");
+        Assert.Contains("[alert] Mise à jour réussie!", device.Tap("Enregistrer"));
+        var profile = Phone.Store(device).Data["profiles"]["101"];
+        Assert.Equal(("5 avenue Habib Bourguiba", "sarra.benali@etu.univ.example", 0), ((string)profile["Adresse"], (string)profile["Email"], (int)profile["annee_bac"]));
+    }
+
+    [Fact]
     public void HomeBadgesCountWhatIsNewerThanTheLastVisitAndATapClearsIt()
     {
         string home = Directory.CreateTempSubdirectory("soldetro-home").FullName;
