@@ -1,6 +1,6 @@
 /*
- * Stores string values by key in SecureStorage and falls back to PreferenceHelper when it throws.
- * Reads try SecureStorage first, and removal clears both stores.
+ * Stores string values by key in SecureStorage; when it throws, the value is not kept, not even in
+ * PreferenceHelper. Reads try SecureStorage first, and removal clears both stores.
  */
 using System.Threading.Tasks;
 
@@ -16,8 +16,8 @@ public static class SecureStorageHelper
         }
         catch (Exception)
         {
-            // Fallback to preferences if secure storage fails
-            SOLDETRO.Helpers.PreferenceHelper.Set(key, value);
+            // A secret must not land in plain preferences: it is not kept, and an older plain copy goes
+            SOLDETRO.Helpers.PreferenceHelper.Remove(key);
         }
     }
 

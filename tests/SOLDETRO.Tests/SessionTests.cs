@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using OneSignalSDK.DotNet;
 using SOLDETRO.Device;
@@ -90,6 +91,26 @@ public class SessionTests
         }
         using (var device = Phone.Start(out string screen, home: home))
             Assert.Contains("=== LoginPage ===", screen);
+    }
+
+    class BrokenKeystore : ISecureStorage
+    {
+        public Task<string> GetAsync(string key) => throw new InvalidOperationException("keystore unavailable");
+        public Task SetAsync(string key, string value) => throw new InvalidOperationException("keystore unavailable");
+        public bool Remove(string key) => throw new InvalidOperationException("keystore unavailable");
+        public void RemoveAll() => throw new InvalidOperationException("keystore unavailable");
+    }
+
+    [Fact]
+    public void SignInWithoutSecureStorageKeepsNoSecretInPreferences()
+    {
+        using var device = Phone.Start(out _);
+        typeof(SecureStorage).GetMethod("SetDefault", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new BrokenKeystore() });
+        device.Type("UserNameEntry", "etudiant");
+        device.Type("PasswordEntry", "etu2026");
+        Assert.Contains("menu: sarra benali", device.Tap("btn_login"));
+        Assert.Null(Preferences.Get("password", (string)null));
+        Assert.Null(Preferences.Get("username", (string)null));
     }
 
     [Fact]
