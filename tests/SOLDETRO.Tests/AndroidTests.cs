@@ -34,6 +34,25 @@ public class AndroidTests
     }
 
     [Fact]
+    public void FailedUpdateDownloadOffersNoInstall()
+    {
+        lock (NotificationManager.Posted) NotificationManager.Posted.Clear();
+        string apk = Path.Combine(AppContext.BaseDirectory, "files", "soldetro.apk");
+        System.IO.File.Move(apk, apk + ".away"); // the server has no APK to send
+        try
+        {
+            using var device = Phone.SignIn("etudiant", "etu2026", out _, data => data["versions"]["versionEtu"] = "1.1.0");
+            Assert.Contains("[alert] Téléchargement: Le téléchargement de la mise à jour va démarrer dans la barre de notification. -> OK", device.Dialogs);
+            for (int i = 0; i < 100 && Android.App.Application.RunningServices.Any(s => s is DownloadService); i++)
+                Thread.Sleep(100);
+            Assert.DoesNotContain(Android.App.Application.RunningServices, s => s is DownloadService);
+            lock (NotificationManager.Posted)
+                Assert.DoesNotContain(NotificationManager.Posted, n => n.Text == "Touchez pour installer la mise à jour");
+        }
+        finally { System.IO.File.Move(apk + ".away", apk); }
+    }
+
+    [Fact]
     public void DeclinedUpdateDownloadsNothing()
     {
         using var device = Phone.Start(out _, data => data["versions"]["versionEtu"] = "1.1.0");

@@ -51,6 +51,7 @@ namespace SOLDETRO.Platforms.Android
                         .SetOngoing(false);
 
                     await Task.Delay(500);
+                    ShowDownloadCompleteNotification(filePath);
                 }
                 catch (Exception)
                 {
@@ -60,7 +61,6 @@ namespace SOLDETRO.Platforms.Android
                 }
 
                 notificationManager.Notify(NOTIFICATION_ID, builder.Build());
-                ShowDownloadCompleteNotification(filePath);
                 StopForeground(true);
                 StopSelf();
             });
