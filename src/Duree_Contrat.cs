@@ -8,6 +8,6 @@ public enum Duree_Contrat
     Semestriel_S1=2,
     Semestriel_S2=3,
     Annuel_demi_temps=4,
-    Autre=4
+    Autre=5
 
 }

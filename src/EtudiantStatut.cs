@@ -76,6 +76,7 @@ public struct EtudiantStatuts
             case 6: return Redoublant_PFEnonValide;
             case 7: return Redoublant_CreditsnonValide;
             case 8: return Derogataire_PFEnonValide;
+            case 9: return Ancien;
             // Any id without a case above, for example 5, returns ND.
             default: return ND;
         }

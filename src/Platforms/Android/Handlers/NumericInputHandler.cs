@@ -33,7 +33,7 @@ namespace SOLDETRO.Platforms.Android.Handlers
             if (entry.AllowFraction)
             {
                 editText.InputType |= global::Android.Text.InputTypes.NumberFlagDecimal;
-                editText.KeyListener = global::Android.Text.Method.DigitsKeyListener.GetInstance("0123456789.,");
+                editText.KeyListener = global::Android.Text.Method.DigitsKeyListener.GetInstance(entry.AllowNegative ? "-0123456789.," : "0123456789.,");
             }
         }
 
