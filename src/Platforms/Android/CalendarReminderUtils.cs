@@ -233,7 +233,7 @@ namespace SOLDETRO.Platforms.Android
                     _oid = 0;
                     if (Int32.TryParse(eventCursor.GetString(6), out _oid))
                         oid = _oid;
-					calitems.Add(new CalItem() { EventId = eventCursor.GetInt(0), id=oid, Nom = eventCursor.GetString(2), Concerned = eventCursor.GetString(1).Replace(eventCursor.GetString(2), "").Trim(), dfrom=startTimeEv,dto=endTimeEv });
+					calitems.Add(new CalItem() { EventId = eventCursor.GetInt(0), id=oid, Nom = eventCursor.GetString(2) ?? "", Concerned = (string.IsNullOrEmpty(eventCursor.GetString(2)) ? eventCursor.GetString(1) : eventCursor.GetString(1).Replace(eventCursor.GetString(2), "")).Trim(), dfrom=startTimeEv,dto=endTimeEv });
 				}
             }
             catch (Exception)
