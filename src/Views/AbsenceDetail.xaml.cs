@@ -48,9 +48,9 @@ namespace SOLDETRO.Views
            
             abs = a;
 
-                Lundi rentree = Tools.AU.AllLundis.FindAll(x=> (x.Semestre==2 && x.Calendrier_id==abs.Calendrier_id)).OrderBy(x => x.Date_Lundi).ToList()[0];
+                Lundi rentree = Tools.AU.AllLundis.FindAll(x=> (x.Semestre==2 && x.Calendrier_id==abs.Calendrier_id)).OrderBy(x => x.Date_Lundi).FirstOrDefault();
 
-                if (DateTime.Today >= rentree.Date_Lundi)
+                if (rentree != null && DateTime.Today >= rentree.Date_Lundi)
                 {
                     CurrentSem = 2;
                 }

@@ -278,7 +278,7 @@ public partial class PageExams : ContentPage
 
                                 foreach (string ss0 in seances1)
                                 {
-                                    List<Exam> Exm2 = Exm1.FindAll(x =>  x.Debut.ToString("HH:mm") + " - " + x.Debut.AddMinutes((double)ex1.Duree).ToString("HH:mm") == ss0);
+                                    List<Exam> Exm2 = Exm1.FindAll(x => (x.date != Tools.DateNulle.Date ? x.Debut.ToString("HH:mm") + " - " + x.Debut.AddMinutes((double)ex1.Duree).ToString("HH:mm") : "") == ss0);
                                     List<string> sal2 = Exm2.Select(x => x.Salle).Distinct().ToList();
 
 

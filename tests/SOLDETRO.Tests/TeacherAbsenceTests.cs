@@ -36,7 +36,11 @@ public class TeacherAbsenceTests
     [Fact]
     public void AbsencesShowOneTabAtATimeWithEmptyStates()
     {
-        using var device = OpenAbsences(out string screen, d => d["absences_surv"] = new JArray());
+        using var device = OpenAbsences(out string screen, d =>
+        {
+            d["absences_surv"] = new JArray();
+            d["annees_univ"][0]["AllLundis"] = new JArray(d["annees_univ"][0]["AllLundis"].Where(l => (int)l["Semestre"] == 1)); // semester 2 not yet loaded
+        });
         Assert.Contains("ListAbsEns list:\n  - 05/10/2026 | Algorithmique | L1-INFO-G1 | Oui | Non\n  - 10/11/2026 | Bases de données | L2-INFO-G3, G4 | Non | Non", screen);
         Assert.DoesNotContain("Congé de maladie | 3 j", screen);
         screen = device.Tap("Tab2Button");

@@ -29,12 +29,14 @@ public class TeacherTests
             data["surveillances"] = new JArray(
                 new JObject { ["session"] = 1, ["pid"] = "P201", ["ldate"] = Day(monday.AddDays(1)), ["seance"] = 1, ["absence"] = false },
                 new JObject { ["session"] = 1, ["pid"] = "P201", ["ldate"] = Day(monday.AddDays(3)), ["seance"] = 3, ["absence"] = true });
+            data["examens"][2]["date"] = "1900-01-01T00:00:00"; // no date yet: no time slot shown
         });
 
         string screen = device.Menu("Calendrier des examens");
         Assert.Contains("PickWeek Session: <Principale S1>", screen);
         Assert.Equal(new[] { "Principale S1", "Principale S2" }, ((Picker)device.CurrentPage().FindByName("PickWeek")).Items);
         Assert.Contains("Algorithmique\nLI1\n05/01 2027\n08:30 - 10:00\n1h30\n-G1\nA12\n-G2\nA14\nBases de données", screen.Replace("\r", ""));
+        Assert.Contains("08/01 2027\n2h\n-G2\nB03", screen.Replace("\r", ""));
 
         screen = device.Tap("Surveillance");
         string thursday = monday.AddDays(3).ToString("ddd dd/MM/yy");
