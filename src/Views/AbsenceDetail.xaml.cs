@@ -175,8 +175,8 @@ namespace SOLDETRO.Views
                 {
                     await DisplayAlert("Erreur!", "Le rattrapage n'a pas pu être enregistré. Veuillez réessayer ultérieurement", "OK");
                 }
-                NoRatt.IsVisible = false;
-                pRatt.IsVisible = true;
+                NoRatt.IsVisible = abs.rid == "";
+                pRatt.IsVisible = abs.rid != "";
                 progRatt.IsVisible = false;
             }
             Tools.EnableActivityIndicator(activity, false);

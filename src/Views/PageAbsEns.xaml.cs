@@ -190,7 +190,7 @@ public partial class PageAbsEns : ContentPage
         {
             BackgroundColor = Color.FromArgb("#E0E0E0"),
             Text = "Congés",
-            TextColor = Colors.White
+            TextColor = Colors.Black
         };
         Tab3Button.Clicked += Tab3Button_Clicked;
         mainGrid.Add(Tab3Button, 2, 0);

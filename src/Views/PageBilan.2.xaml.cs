@@ -72,6 +72,7 @@ public partial class PageBilan : ContentPage
         }
         catch (Exception ex)
         {
+            Tools.EnableActivityIndicator(activity, false);
             this.DisplayAlert("Erreur!",ex.Message,"Ok");
         }
     }

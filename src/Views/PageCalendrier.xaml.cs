@@ -58,6 +58,7 @@ public partial class PageCalendrier : ContentPage
 
         catch (Exception ex)
         {
+            Tools.EnableActivityIndicator(activity, false);
             DisplayAlert("Erreur!", ex.Message, "Ok");
         }
     }

@@ -42,16 +42,16 @@ public partial class PageEdT : ContentPage
                 Title = "Emplois du Temps";
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            await DisplayAlert("Erreur!", ex.Message, "Ok");
         }
 
     }
     private void ShowEdT()
     {
         LabelTitre.Text = "Semaine : ";
-        DateTime Minlundi = AU.AllLundis.Min(t => t.Date_Lundi); DateTime maxlundi;maxlundi = Minlundi.AddDays(6);
+        DateTime Minlundi = AU.AllLundis.Min(t => t.Date_Lundi); DateTime maxlundi;maxlundi = AU.AllLundis.Max(t => t.Date_Lundi).AddDays(6);
 
         // On va prendre les lundis de chaque groupe...
         LesLundis.Clear();
