@@ -48,9 +48,9 @@ namespace SOLDETRO.Views
            
             abs = a;
 
-                Lundi rentree = Tools.AU.AllLundis.FindAll(x=> (x.Semestre==2 && x.Calendrier_id==abs.Calendrier_id)).OrderBy(x => x.Date_Lundi).ToList()[0];
+                Lundi rentree = Tools.AU.AllLundis.FindAll(x=> (x.Semestre==2 && x.Calendrier_id==abs.Calendrier_id)).OrderBy(x => x.Date_Lundi).FirstOrDefault();
 
-                if (DateTime.Today >= rentree.Date_Lundi)
+                if (rentree != null && DateTime.Today >= rentree.Date_Lundi)
                 {
                     CurrentSem = 2;
                 }
@@ -175,8 +175,8 @@ namespace SOLDETRO.Views
                 {
                     await DisplayAlert("Erreur!", "Le rattrapage n'a pas pu être enregistré. Veuillez réessayer ultérieurement", "OK");
                 }
-                NoRatt.IsVisible = false;
-                pRatt.IsVisible = true;
+                NoRatt.IsVisible = abs.rid == "";
+                pRatt.IsVisible = abs.rid != "";
                 progRatt.IsVisible = false;
             }
             Tools.EnableActivityIndicator(activity, false);
