@@ -74,6 +74,7 @@ public partial class PageNotes: ContentPage
         {
             Tools.EnableActivityIndicator(this.activity, true);
             await Task.Delay(1000);
+            if (this.PickEprv.SelectedIndex == -1) { Tools.EnableActivityIndicator(this.activity, false); return; }
             ModuleExam me = Mod_Eprvs[this.PickEprv.SelectedIndex];
             sNotes = Tools.NotesOfEpreuve(me.epreuve_id, me.groupesids);
             GReg.Children.Clear();

@@ -13,6 +13,7 @@ public partial class PageRegistre : ContentPage
     private List<Etu_Abs> stds = new List<Etu_Abs>();
     private List<CheckBox> chks = new List<CheckBox>();
     private int Sem2Show = 1;
+    private int loads = 0;
     DateTime nw = DateTime.Now;
     List<Mod> Mat = new List<Mod>();
     private List<SOLDETRO.cell> wCells = new List<SOLDETRO.cell>();
@@ -66,6 +67,7 @@ public partial class PageRegistre : ContentPage
         }
         catch (Exception ex)
         {
+            Tools.EnableActivityIndicator(activity, false);
             DisplayAlert("Erreur!", ex.Message, "Ok");
         }
     }
@@ -97,7 +99,10 @@ public partial class PageRegistre : ContentPage
         if (PickMod.SelectedIndex != -1)
         {
             Tools.EnableActivityIndicator(activity, true);
+            btn_save.IsEnabled = false;
+            int load = ++loads;
             await Task.Delay(1000);
+            if (load != loads) return;
             cell CurentCell = wCells[PickMod.SelectedIndex];
             btn_save.IsEnabled = CurentCell.enabled;
             btn_save.TextColor = CurentCell.enabled ? Colors.Blue : Colors.Gray;
@@ -159,7 +164,6 @@ public partial class PageRegistre : ContentPage
     private async void btn_save_Clicked(object sender, EventArgs e)
     {
         Tools.EnableActivityIndicator(activity, true);
-        await Task.Delay(1000);
         List<string> AbsL = new List<string>();
         for (int i = 0; i < stds.Count; i++)
         {
@@ -169,7 +173,9 @@ public partial class PageRegistre : ContentPage
                 AbsL.Add(std.NCE);
             }
         }
-        if (Tools.UpdateAbsence(wCells[PickMod.SelectedIndex], AbsL))
+        cell seance = wCells[PickMod.SelectedIndex];
+        await Task.Delay(1000);
+        if (Tools.UpdateAbsence(seance, AbsL))
         {
             OnModulePickerSelectedIndexChanged(PickMod, EventArgs.Empty);
             await DisplayAlert("Registre d'appel", "Les absences sont enregistrés avec succès! ", "OK");

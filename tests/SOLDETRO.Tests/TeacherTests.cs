@@ -70,6 +70,17 @@ public class TeacherTests
     }
 
     [Fact]
+    public void MarksSpinnerStopsWhenTheSubjectChangesWhileATestLoads()
+    {
+        using var device = Phone.SignIn("enseignant", "ens2026", out _);
+        device.Menu("Notes des examens");
+        device.Pick("PickMat", "Algorithmique (G1, G2) S1");
+        var page = device.CurrentPage();
+        device.Do(() => { ((Picker)page.FindByName("PickEprv")).SelectedIndex = 0; ((Picker)page.FindByName("PickMat")).SelectedIndex = 1; });
+        Assert.False(((ActivityIndicator)page.FindByName("activity")).IsRunning);
+    }
+
+    [Fact]
     public void TeachingLoadShowsModulesReplacementsTotalsAndBalance()
     {
         using var device = Phone.SignIn("enseignant", "ens2026", out _, data =>
@@ -130,5 +141,21 @@ public class TeacherTests
         screen = device.Tap("btn_save");
         Assert.DoesNotContain("[alert]", screen);
         Assert.Equal(3, StoredAbsences(device).Count());
+    }
+
+    [Fact]
+    public void RollCallShowsEachStudentOnceAndSavesTheShownSessionWhenTheModuleChangesQuickly()
+    {
+        using var device = Phone.SignIn("enseignant", "ens2026", out _);
+        device.Menu("Registre d'appel");
+        var page = device.CurrentPage();
+        var mod = (Picker)page.FindByName("PickMod");
+        string screen = device.Do(() => { mod.SelectedIndex = 1; mod.SelectedIndex = 0; });
+        Assert.Equal(3, screen.Split('\n').Count(l => l.Trim() == "[ ]"));
+        device.Tap("Abs.");
+        screen = device.Do(() => { ((Button)page.FindByName("btn_save")).SendClicked(); mod.SelectedIndex = 1; });
+        Assert.Contains("[alert] Registre d'appel: Les absences sont enregistrés avec succès!", screen);
+        Assert.DoesNotContain("[x]", screen);
+        Assert.Equal(3, device.Do(() => mod.SelectedIndex = 0).Split('\n').Count(l => l.Trim() == "[x]"));
     }
 }
