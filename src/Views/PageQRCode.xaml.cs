@@ -601,13 +601,16 @@ public partial class PageQRCode : ContentPage
         MainThread.BeginInvokeOnMainThread(async () =>
         {
             cts?.Cancel();
+            await StopListening(CancellationToken.None);
             EnableMic(false);
         });
     }
     async Task StartVoiceRecognition()
     {
+        speechToText.RecognitionResultCompleted -= OnRecognitionTextCompleted;
         speechToText.RecognitionResultCompleted += OnRecognitionTextCompleted;
         EnableMic(true);
+        speechTimeoutTimer.Stop();
         speechTimeoutTimer.Start();
         try
         {

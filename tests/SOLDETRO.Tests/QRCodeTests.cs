@@ -65,6 +65,17 @@ public class QRCodeTests
         Assert.Contains("tnote [15.5]", device.Say("quinze et demi"));
     }
 
+    [Fact]
+    public void SilenceStopsTheListeningAtItsTimeout()
+    {
+        using var device = Open("enseignant", "ens2026", "Saisie des notes", out _);
+        device.Check("chkVoice");
+        device.Scan("C1001");
+        Thread.Sleep(5500);
+        device.Show();
+        Assert.Contains("tnote [<>]", device.Say("quinze"));
+    }
+
     [Theory]
     [InlineData("quinze virgule vingt-cinq", "15.25")]
     [InlineData("soixante et onze", "71")]
