@@ -17,6 +17,7 @@ public partial class PageReleve : ContentPage
 	private List<Note> sNotes = new List<Note>();
     private List<Moyenne> sMoyennes = new List<Moyenne>();
     private List<Moyenne_Unite> sMoyennesUnites = new List<Moyenne_Unite>();
+    private int loads = 0;
 	
 	public PageReleve()
 	{
@@ -57,6 +58,7 @@ public partial class PageReleve : ContentPage
         }
 		catch(Exception ex)
 		{
+            Tools.EnableActivityIndicator(activity, false);
             DisplayAlert("Erreur!", ex.Message, "Ok");
         }
 	}
@@ -77,7 +79,9 @@ public partial class PageReleve : ContentPage
         if (PickSession.SelectedIndex != -1)
         {
             Tools.EnableActivityIndicator(activity, true);
+            int load = ++loads;
             await Task.Delay(1000);
+            if (load != loads) return;
             List<Epreuve> epreuves_registered = new List<Epreuve>();
             Show_rdn vrn;
 			vrn.Show_Notes_S1 = sres.afficher_notes_p_s1;
@@ -231,7 +235,7 @@ public partial class PageReleve : ContentPage
                 {
                     int cptepr = 0;
                     Mat m1 = mats[i1];
-                    if (m1.epreuves.Count > 0)
+                    if (m1.epreuves.Exists(f => PickSession.SelectedIndex == 1 || (PickSession.SelectedIndex == 0 && !f.isRattrapage)))
                     {
                         foreach (eprv f in m1.epreuves)
                         {

@@ -52,6 +52,16 @@ public class StudentTests
     }
 
     [Fact]
+    public void TranscriptMainSessionGivesASubjectWhoseOnlyTestIsTheRetakeItsOwnRow()
+    {
+        using var device = Student(d => d["unites"][0]["matieres"][0]["epreuves"] = new JArray(d["unites"][0]["matieres"][0]["epreuves"].Last));
+        device.Menu("Relevé des Notes");
+        device.Pick("PickSession", "Session Principale");
+        var labels = ((Grid)device.CurrentPage().FindByName("GRel1")).Children.OfType<Label>().ToList();
+        Assert.NotEqual(Grid.GetRow(labels.Single(l => l.Text.StartsWith("Analyse"))), Grid.GetRow(labels.Single(l => l.Text.StartsWith("Algèbre"))));
+    }
+
+    [Fact]
     public void AbsencesOfTheSemesterWithRatesAndElimination()
     {
         using var device = Student();
