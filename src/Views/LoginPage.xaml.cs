@@ -79,7 +79,7 @@ public partial class LoginPage : ContentPage
                         changegrid.IsVisible = true;
                     }
                     else
-                        chargerProfil(user);
+                        await chargerProfil(user);
                     Tools.EnableActivityIndicator(activity, false);
 
                 }
@@ -104,7 +104,7 @@ public partial class LoginPage : ContentPage
         }
     }
 
-    async void chargerProfil(UserInfos newuser)
+    async Task chargerProfil(UserInfos newuser)
     {
         switch (newuser.Type)
         {

@@ -39,6 +39,14 @@ public class SessionTests
     }
 
     [Fact]
+    public void ProfileThatFailsToLoadShowsTheErrorAndStays()
+    {
+        using var device = Phone.SignIn("enseignant", "ens2026", out string screen, d => ((JObject)d["profiles"]).Remove("201"));
+        Assert.Contains("[alert] Erreur de connexion!", screen);
+        Assert.StartsWith("=== LoginPage ===", screen);
+    }
+
+    [Fact]
     public void PasswordToChangeShowsTheMessageThenTheResetForm()
     {
         using var device = Phone.SignIn("nouveau", "new2026", out string screen);
