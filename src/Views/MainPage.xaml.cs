@@ -294,8 +294,9 @@ public partial class MainPage : ContentPage
 
                 context.StartActivity(intent);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _ = Application.Current.MainPage.DisplayAlert("Erreur", ex.Message, "OK");
             }
         }
         public static void StartDownloadService()
@@ -337,11 +338,13 @@ public partial class MainPage : ContentPage
             }
             catch (OperationCanceledException)
             {
+                DeviceDisplay.KeepScreenOn = false;
                 await Application.Current.MainPage.Navigation.PopModalAsync();
                 await Application.Current.MainPage.DisplayAlert("Annulé", "Le téléchargement a été annulé.", "OK");
             }
             catch (Exception ex)
             {
+                DeviceDisplay.KeepScreenOn = false;
                 await Application.Current.MainPage.Navigation.PopModalAsync();
                 await Application.Current.MainPage.DisplayAlert("Erreur", ex.Message, "OK");
             }
