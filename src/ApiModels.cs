@@ -113,10 +113,10 @@ namespace SOLDETRO
     }
     public class Alert
     {
-        public Alert(string v1, string v2)
+        public Alert(string title, string message)
         {
-            title = v1;
-            message = v2;
+            this.title = title;
+            this.message = message;
         }
 
         public string? title { get; set; }

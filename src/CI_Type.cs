@@ -8,8 +8,8 @@ namespace SOLDETRO;
 public struct CI_Type
 {
     public string Abrev;
-    private string m_Nom_F_ar;
-    public string Nom { get { return m_Nom_F_ar; } set { m_Nom_F_ar = value; } }
+    private string m_Nom;
+    public string Nom { get { return m_Nom; } set { m_Nom = value; } }
     public bool isCI;
     public double Ch_CM;
     public double Ch_TD;

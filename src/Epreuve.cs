@@ -13,8 +13,8 @@ public struct Epreuve
     public string id;
     public string Matiere_id;
     public double Coefficient;
-    public TypeExam type { get { return m_Seance_name; } set { m_Seance_name = value; } }
-    private TypeExam m_Seance_name;
+    public TypeExam type { get { return m_type; } set { m_type = value; } }
+    private TypeExam m_type;
 
     public bool ForDerog;
     public bool Anonyme;

@@ -14,11 +14,11 @@ public struct EtudiantStatut
     private string m_abrev;
     public string Abrev { get { return m_abrev; } set { m_abrev = value; } }
 
-    private string m_Nom_ar;
-    public string Nom_M { get { return m_Nom_ar; } set { m_Nom_ar = value; } }
+    private string m_Nom_M;
+    public string Nom_M { get { return m_Nom_M; } set { m_Nom_M = value; } }
 
-    private string m_Nom_fr;
-    public string Nom_F { get { return m_Nom_fr; } set { m_Nom_fr = value; } }
+    private string m_Nom_F;
+    public string Nom_F { get { return m_Nom_F; } set { m_Nom_F = value; } }
 
     private string m_Nom_F_ar;
     public string Nom_F_ar { get { return m_Nom_F_ar; } set { m_Nom_F_ar = value; } }

@@ -9,11 +9,11 @@ public struct Inscription
     private string m_abrev;
     public string Abrev { get { return m_abrev; } set { m_abrev = value; } }
 
-    private string m_Nom_ar;
-    public string Nom { get { return m_Nom_ar; } set { m_Nom_ar = value; } }
+    private string m_Nom;
+    public string Nom { get { return m_Nom; } set { m_Nom = value; } }
 
-    private string m_Nom_F_ar;
-    public string Nom_ar { get { return m_Nom_F_ar; } set { m_Nom_F_ar = value; } }
+    private string m_Nom_ar;
+    public string Nom_ar { get { return m_Nom_ar; } set { m_Nom_ar = value; } }
     public bool isRegular;
 
     /// <summary>

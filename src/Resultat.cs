@@ -8,13 +8,13 @@ public struct Resultat
 {
     public int id;
     
-    private string m_Nom_ar;
+    private string m_Nom_M;
     public string Nom_M
-    { get { return m_Nom_ar; } set { m_Nom_ar = value; } }
+    { get { return m_Nom_M; } set { m_Nom_M = value; } }
 
-    private string m_Nom_fr;
+    private string m_Nom_F;
     
     public string Nom_F
-    { get { return m_Nom_fr; } set { m_Nom_fr = value; } }
+    { get { return m_Nom_F; } set { m_Nom_F = value; } }
 
 }

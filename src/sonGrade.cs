@@ -7,11 +7,11 @@ namespace SOLDETRO;
 
 public struct sonGrade
 {
-    private ProfGrade m_Nameid;
-    public ProfGrade id { get { return m_Nameid; } set { m_Nameid = value; } }
+    private ProfGrade m_id;
+    public ProfGrade id { get { return m_id; } set { m_id = value; } }
 
-    private string m_Name;
-    public string Grade { get { return m_Name; } set { m_Name = value; } }
+    private string m_Grade;
+    public string Grade { get { return m_Grade; } set { m_Grade = value; } }
 
     public int ordre;
 
