@@ -16,11 +16,11 @@ namespace SOLDETRO.Platforms.Android
                 int id = intent.GetIntExtra("id", 0);
                 string title = intent.GetStringExtra("title");
                 string message = intent.GetStringExtra("message");
-                PageId Paged = (PageId)intent.GetIntExtra("page", 0);
+                PageId page = (PageId)intent.GetIntExtra("page", 0);
                 string extra = intent.GetStringExtra("extra");
 
                 var manager = AndroidNotificationManager.Instance ?? new AndroidNotificationManager();
-                manager.Show(id, title, message, Paged, extra);
+                manager.Show(id, title, message, page, extra);
             }
         }
     }

@@ -37,13 +37,13 @@ namespace SOLDETRO.Platforms.Android
         static string CALENDARS_ACCOUNT_TYPE = "com.android.google";
         static string CALENDARS_DISPLAY_NAME = "googleAccount";
 
-        private static int CheckAndAddCalendarAccount(Context context, string CALENDARS_ACCOUNT_NAME)
+        private static int CheckAndAddCalendarAccount(Context context, string accountName)
         {
             var oldId = CheckCalendarAccount(context);
             if (oldId >= 0) {
                 return oldId;
             } else {
-                var addId = addCalendarAccount(context, CALENDARS_ACCOUNT_NAME);
+                var addId = addCalendarAccount(context, accountName);
                 if (addId >= 0)
                 {
                     return CheckCalendarAccount(context);
@@ -90,25 +90,25 @@ namespace SOLDETRO.Platforms.Android
  * 添加Google账户，创建新的日历提醒
  * 需要添加权限  <uses-permission android:name="android.permission.WRITE_CALENDAR" />
  */
-        static long addCalendarAccount(Context context, string CALENDARS_ACCOUNT_NAME)
+        static long addCalendarAccount(Context context, string accountName)
         {
             var timeZone = global::Android.Icu.Util.TimeZone.Default;
             var value = new ContentValues();
             value.Put("name", CALENDARS_NAME);
-            value.Put("account_name", CALENDARS_ACCOUNT_NAME);
+            value.Put("account_name", accountName);
             value.Put("account_type", CALENDARS_ACCOUNT_TYPE);
             value.Put("calendar_displayName", CALENDARS_DISPLAY_NAME);
             value.Put("visible", 1);
             value.Put("calendar_color", (int)Color.Blue);
             value.Put("sync_events", 1);
             value.Put("calendar_timezone", timeZone.ID);
-            value.Put("ownerAccount", CALENDARS_ACCOUNT_NAME);
+            value.Put("ownerAccount", accountName);
             value.Put("canOrganizerRespond", 0);
 
             Uri calendarUri = Uri.Parse(CALENDER_URL);
             calendarUri = calendarUri.BuildUpon()
                 .AppendQueryParameter("caller_is_syncadapter", "true")
-                .AppendQueryParameter("account_name", CALENDARS_ACCOUNT_NAME)
+                .AppendQueryParameter("account_name", accountName)
                 .AppendQueryParameter("account_type", CALENDARS_ACCOUNT_TYPE)
                 .Build();
 
@@ -121,7 +121,7 @@ namespace SOLDETRO.Platforms.Android
          * 添加日历事件
          * 需要权限 <uses-permission android:name="android.permission.WRITE_CALENDAR" />
          */
-        public static void addCalendarEvent(Context context, string Id, string title, string description, long startTime, long endTime, string CALENDARS_ACCOUNT_NAME, bool AllDay, global::Android.Graphics.Color clr)
+        public static void addCalendarEvent(Context context, string Id, string title, string description, long startTime, long endTime, string accountName, bool AllDay, global::Android.Graphics.Color clr)
         {
             if (context == null)
             {
@@ -172,7 +172,7 @@ namespace SOLDETRO.Platforms.Android
  * 更新日历事件
  * 需要权限 <uses-permission android:name="android.permission.WRITE_CALENDAR" />
  */
-        public static void UpdateCalendarEvent(Context context, int eventID, string Id, string title, string description, long startTime, long endTime, string CALENDARS_ACCOUNT_NAME, bool AllDay, string clr)
+        public static void UpdateCalendarEvent(Context context, int eventID, string Id, string title, string description, long startTime, long endTime, string accountName, bool AllDay, string clr)
         {
             Uri updateUri = ContentUris.WithAppendedId(Uri.Parse(CALENDER_EVENT_URL), eventID);
 
@@ -200,14 +200,14 @@ namespace SOLDETRO.Platforms.Android
             
             }
         }
-        public static List<CalItem> readCalendarEvent(Context context, string CALENDARS_ACCOUNT_NAME, long startTime, long endTime)
+        public static List<CalItem> readCalendarEvent(Context context, string accountName, long startTime, long endTime)
         {
             List < CalItem > calitems = new List<CalItem>();
             if (context == null)
             {
                 return calitems;
             }
-            var calId = CheckAndAddCalendarAccount(context,CALENDARS_ACCOUNT_NAME) ;
+            var calId = CheckAndAddCalendarAccount(context,accountName) ;
             if (calId < 0) // 获取日历账户的id
                 return calitems;
             string[] eventProjection = { "_id", "title", "description",

@@ -89,9 +89,9 @@ namespace SOLDETRO.Platforms.Android
             endTime.Set(AU.first_year + 1, 7, 15, 0, 0);
             long startMillis = beginTime.TimeInMillis;
             long endMillis = endTime.TimeInMillis;
-            var l = CalendarReminderUtils.readCalendarEvent(global::Android.App.Application.Context, Tools.CurrentUser.GMail, startMillis, endMillis);
-            if (l != null)
-                calItems.AddRange(l);
+            var events = CalendarReminderUtils.readCalendarEvent(global::Android.App.Application.Context, Tools.CurrentUser.GMail, startMillis, endMillis);
+            if (events != null)
+                calItems.AddRange(events);
             return calItems;
         }
         public void DeleteEventList(List<CalItem> evs)

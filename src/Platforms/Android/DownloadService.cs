@@ -25,7 +25,7 @@ namespace SOLDETRO.Platforms.Android
             CreateNotificationChannel();
             InitNotification();
             StartForeground(NOTIFICATION_ID, builder.Build());
-            StartForeground(1, CreateStartNotification());
+            StartForeground(NOTIFICATION_ID, CreateStartNotification());
         }
 
         public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
@@ -36,9 +36,9 @@ namespace SOLDETRO.Platforms.Android
             {
                 var progress = new Progress<DownloadProgress>(dp =>
                 {
-                    var progress = (int)((double)dp.TotalRead / dp.TotalBytes * 100);
-                    builder.SetProgress(100, progress, false)
-                          .SetContentText($"Téléchargé {progress}%");
+                    var percent = (int)((double)dp.TotalRead / dp.TotalBytes * 100);
+                    builder.SetProgress(100, percent, false)
+                          .SetContentText($"Téléchargé {percent}%");
                     notificationManager.Notify(NOTIFICATION_ID, builder.Build());
                 });
 
