@@ -40,7 +40,7 @@ namespace SOLDETRO
             var tcs = new TaskCompletionSource<string>();
 
             Firebase.Messaging.FirebaseMessaging.Instance.GetToken()
-                .AddOnSuccessListener(new OnSuccessListener(tcs))   // ✅ vrai callback
+                .AddOnSuccessListener(new OnSuccessListener(tcs))
                 .AddOnFailureListener(new OnFailureListener(tcs));
 
             return tcs.Task;

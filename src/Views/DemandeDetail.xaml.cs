@@ -34,7 +34,7 @@ public partial class DemandeDetail : ContentPage
     void showDemande(Demande d)
     {
         this.Title = d.modele_name;
-        if (((d.statut == 0) && (DateTime.Now.Subtract(d.created).TotalHours < Tools.Nbre_Heure_Max_Annuler_Demande_Etu))) DeleteFrame.IsVisible = true;
+        if (((d.statut == Demande_Statut.En_cours) && (DateTime.Now.Subtract(d.created).TotalHours < Tools.Nbre_Heure_Max_Annuler_Demande_Etu))) DeleteFrame.IsVisible = true;
         else DeleteFrame.IsVisible = false;
 
         Demande_id = d.id;
