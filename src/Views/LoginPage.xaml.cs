@@ -176,17 +176,17 @@ public partial class LoginPage : ContentPage
 
             try
             {
-                apiReponse user = await Tools.SendResetEmail(emailEntry.Text);
-                if (user.result)
+                apiReponse reponse = await Tools.SendResetEmail(emailEntry.Text);
+                if (reponse.result)
                 {
-                    await DisplayAlert("✅", user.message, "Ok");
+                    await DisplayAlert("✅", reponse.message, "Ok");
                     logingrid.IsVisible = true;
                     changegrid.IsVisible = false;
                     Tools.EnableActivityIndicator(activity, false);
                 }
                 else
                 {
-                    await DisplayAlert("⚠️ Erreur!", user.message, "Ok");
+                    await DisplayAlert("⚠️ Erreur!", reponse.message, "Ok");
                     Tools.EnableActivityIndicator(activity, false);
                 }
             }

@@ -67,14 +67,14 @@ public partial class PageAbsEns : ContentPage
         ShowList(list, ListAbsEns, LabelAbsences, GAbsences, (x, c) => x.Clr = c);
 
     /// <summary>Shows a list with alternating row colours, or its empty-state label when it is empty.</summary>
-    static void ShowList<T>(List<T> list, ListView view, Label empty, StackLayout grid, Action<T, Color> setClr)
+    static void ShowList<T>(List<T> list, ListView view, Label empty, StackLayout panel, Action<T, Color> setClr)
     {
         for (int i = 0; i < list.Count; i++)
             setClr(list[i], i % 2 == 0 ? Tools.clr2 : Tools.clr1);
         view.ItemsSource = null;
         view.ItemsSource = list;
         empty.IsVisible = list.Count == 0;
-        grid.IsVisible = list.Count > 0;
+        panel.IsVisible = list.Count > 0;
     }
 
     void ShowTab(int tab)

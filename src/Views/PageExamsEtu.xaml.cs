@@ -55,12 +55,12 @@ public partial class PageExamsEtu : ContentPage
             List<DateTime> dates_filtered = Exams.Select(x => x.date).Distinct().ToList();
             foreach (DateTime date in dates_filtered)
             {
-                List<Exam> exam = Exams.FindAll(x => x.date.Equals(date)).OrderBy(x => x.Debut).ToList();
-                if (exam.Count > 0)
+                List<Exam> day_exams = Exams.FindAll(x => x.date.Equals(date)).OrderBy(x => x.Debut).ToList();
+                if (day_exams.Count > 0)
                 {
                     Label lbl_dt = new Label()
                     {
-                        Text = exam[0].ladate,
+                        Text = day_exams[0].ladate,
                         BackgroundColor = Colors.Transparent,
                         Margin = 0,
                         FontSize = 15,
@@ -95,22 +95,22 @@ public partial class PageExamsEtu : ContentPage
                     Label lbl_da_entete = new Label() { Text = "St.", BackgroundColor = Color.FromArgb("#FF414141"), TextColor = Colors.White, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                     grid.Add(lbl_da_entete, 5, 0);
                     stack.Add(grid);
-                    for (int i = 0; i < exam.Count; i++)
+                    for (int i = 0; i < day_exams.Count; i++)
                     {
-                        Exam rap = exam[i];
+                        Exam exam = day_exams[i];
                         Color color = i % 2 == 0 ? Tools.clr2 : Tools.clr1;
-                        Color txt_clr = rap.disp ? Colors.Green : (rap.elim ? Colors.Red : Colors.Black);
-                        Label lbl_h = new Label() { Text = rap.horaire, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Color txt_clr = exam.disp ? Colors.Green : (exam.elim ? Colors.Red : Colors.Black);
+                        Label lbl_h = new Label() { Text = exam.horaire, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_h, 0, i + 1);
-                        Label lbl_e = new Label() { Text = rap.epreuve, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Label lbl_e = new Label() { Text = exam.epreuve, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_e, 1, i + 1);
-                        Label lbl_m = new Label() { Text = rap.Matiere, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Label lbl_m = new Label() { Text = exam.Matiere, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_m, 2, i + 1);
-                        Label lbl_ens = new Label() { Text = rap.Enseignant, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Label lbl_ens = new Label() { Text = exam.Enseignant, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_ens, 3, i + 1);
-                        Label lbl_fs = new Label() { Text = rap.Salle, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Label lbl_fs = new Label() { Text = exam.Salle, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_fs, 4, i + 1);
-                        Label lbl_abs = new Label() { Text = rap.rq, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                        Label lbl_abs = new Label() { Text = exam.rq, BackgroundColor = color, TextColor = txt_clr, FontSize = txt_size, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                         grid.Add(lbl_abs, 5, i + 1);
                     }
                 }

@@ -148,13 +148,13 @@ public partial class PageProfileEtu : ContentPage
             {
                 prf.Date_Naissance = DateNaissP.Date.Value;
             }
-            LeSexe valeur;
-            // If the text does not parse, TryParse leaves valeur at the enum's default value,
+            LeSexe sexe;
+            // If the text does not parse, TryParse leaves sexe at the enum's default value,
             // which is then compared and possibly stored.
-            Enum.TryParse<LeSexe>(PSexe.SelectedItem.ToString(), out valeur);
-            if (valeur != Tools.CurrentUser.Profile_Etu.Sexe)
+            Enum.TryParse<LeSexe>(PSexe.SelectedItem.ToString(), out sexe);
+            if (sexe != Tools.CurrentUser.Profile_Etu.Sexe)
             {
-                prf.Sexe = valeur;
+                prf.Sexe = sexe;
             }
             if (ELieuNaissFr.Text != Tools.CurrentUser.Profile_Etu.Lieu_Naissance)
             {
@@ -205,11 +205,11 @@ public partial class PageProfileEtu : ContentPage
             {
                 prf.nomparent = EParent.Text;
             }
-            LienParent valeur2;
-            Enum.TryParse<LienParent>(PLien.SelectedItem?.ToString(), out valeur2);
-            if (valeur2 != Tools.CurrentUser.Profile_Etu.parente)
+            LienParent lien;
+            Enum.TryParse<LienParent>(PLien.SelectedItem?.ToString(), out lien);
+            if (lien != Tools.CurrentUser.Profile_Etu.parente)
             {
-                prf.parente = valeur2;
+                prf.parente = lien;
             }
             if (EMobileParent.Text != Tools.CurrentUser.Profile_Etu.mobileparent)
             {
@@ -225,17 +225,17 @@ public partial class PageProfileEtu : ContentPage
             {
                 if (PSection.SelectedIndex >= 0) prf.Section_bac = Objets.LesBacs[PSection.SelectedIndex];
             }
-            LaSession valeur3;
-            Enum.TryParse<LaSession>(PSession.SelectedItem?.ToString(), out valeur3);
-            if (valeur3 != Tools.CurrentUser.Profile_Etu.Session_bac)
+            LaSession session;
+            Enum.TryParse<LaSession>(PSession.SelectedItem?.ToString(), out session);
+            if (session != Tools.CurrentUser.Profile_Etu.Session_bac)
             {
-                prf.Session_bac = valeur3;
+                prf.Session_bac = session;
             }
-            Bac_Mention valeur4;
-            Enum.TryParse<Bac_Mention>(PMention.SelectedItem?.ToString(), out valeur4);
-            if (valeur4 != Tools.CurrentUser.Profile_Etu.Mention_bac)
+            Bac_Mention mention;
+            Enum.TryParse<Bac_Mention>(PMention.SelectedItem?.ToString(), out mention);
+            if (mention != Tools.CurrentUser.Profile_Etu.Mention_bac)
             {
-                prf.Mention_bac = valeur4;
+                prf.Mention_bac = mention;
             }
 
 

@@ -136,8 +136,8 @@ public partial class PageQRCode : ContentPage
         Tools.EnableActivityIndicator(activity, true);
         await Task.Delay(200);
 
-        var r = barcodeResults.FirstOrDefault();
-        if (r == null || string.IsNullOrWhiteSpace(r.DisplayValue))
+        var barcode = barcodeResults.FirstOrDefault();
+        if (barcode == null || string.IsNullOrWhiteSpace(barcode.DisplayValue))
         {
             Tools.EnableActivityIndicator(activity, false);
             return;
@@ -150,7 +150,7 @@ public partial class PageQRCode : ContentPage
                 scaninfos.Text = "Code identifié ...";
                 Camera.CameraEnabled = false;
                 string note;
-                qr = await Tools.checkQRResult(r.DisplayValue);
+                qr = await Tools.checkQRResult(barcode.DisplayValue);
 
                 if (!qr.isValid)
                 {
@@ -238,9 +238,9 @@ public partial class PageQRCode : ContentPage
         Tools.EnableActivityIndicator(activity, true);
         await Task.Delay(1000);
         if (qr.nce != "") {
-            double i = 0;
-            bool a = double.TryParse(tnote.Text.Trim().Replace(".", Tools.DSep).Replace(",", Tools.DSep), out i);
-            if (!a || (a && i <= 20 && i >= 0))
+            double noteValue = 0;
+            bool isNumber = double.TryParse(tnote.Text.Trim().Replace(".", Tools.DSep).Replace(",", Tools.DSep), out noteValue);
+            if (!isNumber || (isNumber && noteValue <= 20 && noteValue >= 0))
             {
                 string note;
                 string presence;
@@ -488,22 +488,22 @@ public partial class PageQRCode : ContentPage
 
     private async Task ShowOnlyThisGridAsync(Grid gridToShow)
     {
-        uint duration1 = 200;
-        uint duration2 = 150;
+        uint fadeInDuration = 200;
+        uint fadeOutDuration = 150;
 
         foreach (var grid in allGrids)
         {
             if (grid == gridToShow)
             {
-                await Task.Delay(Convert.ToInt16(duration2));
+                await Task.Delay(Convert.ToInt16(fadeOutDuration));
                 grid.Opacity = 0.0;
                 grid.IsVisible = true;
 
-                await grid.FadeTo(1.0, duration1);
+                await grid.FadeTo(1.0, fadeInDuration);
             }
             else if (grid.IsVisible)
             {
-                await grid.FadeTo(0.0, duration2);
+                await grid.FadeTo(0.0, fadeOutDuration);
                 grid.IsVisible = false;
             }
         }
