@@ -112,10 +112,8 @@ public partial class App : Application
         else
         {
             res.id = PreferenceHelper.Get("id", "0");
-            string username = await SecureStorageHelper.GetAsync("username");
-            res.Username = username;
-            string password = await SecureStorageHelper.GetAsync("password");
-            res.Password = password;
+            res.Username = await SecureStorageHelper.GetAsync("username");
+            res.Password = await SecureStorageHelper.GetAsync("password");
             res.UId = PreferenceHelper.Get("identifiant", "");
             res.isLoggedin = true;
             res.Type = (TypeUser)Enum.Parse(typeof(TypeUser), PreferenceHelper.Get("type", "1"));

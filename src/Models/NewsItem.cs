@@ -21,8 +21,8 @@ namespace SOLDETRO.Models
         {
             get
             {
-                var rtn1 = DateCreated == Tools.DateTimeNulle ? "" : DateCreated.ToString("dd/MM/yyyy HH:mm");
-                return "Posted By " + Auteur + " on " + rtn1;
+                var created = DateCreated == Tools.DateTimeNulle ? "" : DateCreated.ToString("dd/MM/yyyy HH:mm");
+                return "Posted By " + Auteur + " on " + created;
             }
         }
         public string ByAuteur
@@ -36,11 +36,10 @@ namespace SOLDETRO.Models
         {
             get
             {
-                var rtn = new HtmlWebViewSource
+                return new HtmlWebViewSource
                 {
                     Html = this.Body
                 };
-                return rtn;
             }
         }
     }

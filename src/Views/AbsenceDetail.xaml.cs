@@ -211,8 +211,7 @@ namespace SOLDETRO.Views
                 Tools.EnableActivityIndicator(activity, true);
                 await Task.Delay(1000);
                 SelC = (freecell)PickSeance.SelectedItem;
-                var lsalles = SelC.salleslibres;
-                PickSalle.ItemsSource = lsalles;
+                PickSalle.ItemsSource = SelC.salleslibres;
                 Tools.EnableActivityIndicator(activity, false);
             }
         }

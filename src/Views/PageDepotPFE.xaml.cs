@@ -89,8 +89,8 @@ public partial class PageDepotPFE : ContentPage
         await Task.Delay(200);
 
         // iOS peut renvoyer plusieurs frames → on prend la première fiable
-        var r = results.FirstOrDefault();
-        if (r is null || string.IsNullOrWhiteSpace(r.DisplayValue))
+        var barcode = results.FirstOrDefault();
+        if (barcode is null || string.IsNullOrWhiteSpace(barcode.DisplayValue))
         {
             Tools.EnableActivityIndicator(activity, false);
             return;
@@ -104,7 +104,7 @@ public partial class PageDepotPFE : ContentPage
 
                 Camera.CameraEnabled = false;
 
-                qr = Tools.checkQRDepotPFE(r.DisplayValue);
+                qr = Tools.checkQRDepotPFE(barcode.DisplayValue);
                 if (!qr.isValid)
                 {
                     scaninfos.Text = string.Join(System.Environment.NewLine, qr.erreurs);
@@ -159,8 +159,7 @@ public partial class PageDepotPFE : ContentPage
         await Task.Delay(1000);
         if (Tools.saveDepotFinal(qr.code))
         {
-            DateTime myDate = DateTime.Today;
-            tdep.Text = myDate.ToString("dd/MM/yyyy");
+            tdep.Text = DateTime.Today.ToString("dd/MM/yyyy");
             notif.Text = "Dépôt enregistré";
             notif.TextColor = Colors.Green;
         }
@@ -175,20 +174,20 @@ public partial class PageDepotPFE : ContentPage
     private async Task ShowOnlyThisGridAsync(Grid gridToShow)
     {
         uint fadeInDuration = 200;  // optionnel : durée différente pour le fade-in
-        uint fadeOutDurationval = 150;  // optionnel : durée différente pour le fade-out
+        uint fadeOutDuration = 150;  // optionnel : durée différente pour le fade-out
 
         foreach (var grid in allGrids)
         {
             if (grid == gridToShow)
             {
-                await Task.Delay((int)fadeOutDurationval); // anticipe la disparition de l’autre
+                await Task.Delay((int)fadeOutDuration); // anticipe la disparition de l’autre
                 grid.Opacity = 0;
                 grid.IsVisible = true;
                 await grid.FadeTo(1, fadeInDuration);
             }
             else if (grid.IsVisible)
             {
-                await grid.FadeTo(0, fadeOutDurationval);
+                await grid.FadeTo(0, fadeOutDuration);
                 grid.IsVisible = false;
             }
         }

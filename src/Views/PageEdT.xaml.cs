@@ -71,10 +71,10 @@ public partial class PageEdT : ContentPage
                         var sw = calendr.LesSemWeeks[i];
                         PickWeek.Items.Add(sw.Titre);
                         LesLundis.Add(new Lundi { Semestre = sw.Semestre, Date_Lundi = sw.Lundi });
-                        var who = false;
-                        if (i > 0) { who = calendr.LesSemWeeks[i].Lundi >= NextLundi && calendr.LesSemWeeks[i - 1].Lundi < NextLundi; }
-                        else {  who = calendr.LesSemWeeks[i].Lundi >= NextLundi; }
-                        if (who)
+                        var isCurrentWeek = false;
+                        if (i > 0) { isCurrentWeek = calendr.LesSemWeeks[i].Lundi >= NextLundi && calendr.LesSemWeeks[i - 1].Lundi < NextLundi; }
+                        else {  isCurrentWeek = calendr.LesSemWeeks[i].Lundi >= NextLundi; }
+                        if (isCurrentWeek)
                         {
                             selindex = i;
                         }
@@ -133,7 +133,7 @@ public partial class PageEdT : ContentPage
     {
         foreach (var c in Cells)
         {
-            var lbl = Gedt.FindByName<Label>("lbl" + ((int)c.seance).ToString() + ((int)c.jour).ToString());
+            var lbl = Gedt.FindByName<Label>("lbl" + c.seance.ToString() + c.jour.ToString());
             if (lbl == null) continue;
             lbl.Text = c.Texte;
             lbl.BackgroundColor = c.clr_bck;

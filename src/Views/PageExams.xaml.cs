@@ -33,8 +33,7 @@ public partial class PageExams : ContentPage
 
         LabelTitre.Text = "Session : ";
         PickWeek.ItemsSource = sessions;
-        SessionExamens se = Tools.GetNextSession(sessions);
-        PickWeek.SelectedItem = se;
+        PickWeek.SelectedItem = Tools.GetNextSession(sessions);
     }
 
     protected override async void OnAppearing()
@@ -472,9 +471,9 @@ public partial class PageExams : ContentPage
 
             int offset = 0;
             TimeSpan dif = s.date_fin - s.date_debut;
-            var enumerable = Enumerable.Range(offset, dif.Days+1).Select(offset => s.date_debut.AddDays(offset));
+            var days = Enumerable.Range(offset, dif.Days+1).Select(offset => s.date_debut.AddDays(offset));
             int r = 1;
-            foreach (DateTime d in enumerable)
+            foreach (DateTime d in days)
             {
                
                 if (d.DayOfWeek!=DayOfWeek.Sunday)

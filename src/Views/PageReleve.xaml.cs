@@ -125,7 +125,7 @@ public partial class PageReleve : ContentPage
                     }
 					break;
 				case 1:
-                    var is_current = Tools.Epreuves;
+                    var epreuves = Tools.Epreuves;
                     Label ldate2 = new Label { Text = sres.date_delib_c, BackgroundColor = Colors.Transparent, TextColor = Colors.Black, FontSize = sz2, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center };
 					GRes.Add(ldate2, 2, 0);
 					if (sres.delib_p_valide)
@@ -245,8 +245,7 @@ public partial class PageReleve : ContentPage
 
                                 Label lepr = new Label { Text = f.epreuve, BackgroundColor = c, TextColor = Colors.Black, FontSize = sz2, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                                 g.Add(lepr, 2, i);
-                                string note_str = f.note;
-                                Label l2 = new Label { Text = note_str, BackgroundColor = c, TextColor = Colors.Black, FontSize = sz2, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+                                Label l2 = new Label { Text = f.note, BackgroundColor = c, TextColor = Colors.Black, FontSize = sz2, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
                                 g.Add(l2, 3, i);
                                 i++;
                                 cptepr++;
